@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Marker attribute with no data of its own.
+/// </summary>
+public class HideInNormalInspector : PropertyAttribute
+{
+
+}
