@@ -160,6 +160,13 @@ public class BikeController : MonoBehaviour
         // Read in Start rather than Awake. Reading .material creates a per-renderer copy, so
         // tinting one bike's pedals never changes shared assets.
         pedalColor = leftPedalMeshRenderer.material.color;
+
+        // The pedalling hint floats above the frame; PeddleAnimation moves it along.
+        if (Singleton<Players>.Instance != null && Singleton<Players>.Instance.TutorialPedalPrefab != null)
+        {
+            peddleTutorial = Instantiate(Singleton<Players>.Instance.TutorialPedalPrefab);
+            peddleTutorialHeightOffset = 2.0f;
+        }
     }
 
     void FixedUpdate()

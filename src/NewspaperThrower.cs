@@ -133,6 +133,32 @@ public class NewspaperThrower : MonoBehaviour
         audioSource.PlayOneShot(ShootSound);
     }
 
+    /// <summary>
+    /// The rider's input drives the throw: holding Throw Left or Throw Right charges that side,
+    /// holding neither releases.
+    /// </summary>
+    private void Update()
+    {
+        var player = Player.GetFrom(transform);
+        if (player == null || player.PlayerInput == null)
+        {
+            return;
+        }
+
+        if (player.PlayerInput.GetButton("Throw Left"))
+        {
+            ChargeLeft();
+        }
+        else if (player.PlayerInput.GetButton("Throw Right"))
+        {
+            ChargeRight();
+        }
+        else
+        {
+            Release();
+        }
+    }
+
     private void Start()
     {
         ChargeUpBar.gameObject.SetActive(false);

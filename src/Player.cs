@@ -97,6 +97,7 @@ public class Player : MonoBehaviour, IPlayerRecorder {
 
     void Start() {
         PlayerInput = ReInput.players.GetPlayer(PlayerID);
+        UI = GetComponentInChildren<PlayerUI>(true);
 
         Reset();
     }
@@ -190,7 +191,7 @@ public class Player : MonoBehaviour, IPlayerRecorder {
         Players.Instance.RemoveAllPlayers();
         if (Game.Instance.GameMode == Game.GameModeType.GrandPrix) {
             Game.Instance.StartMainMenu();
-        } else if (Game.Instance.GameMode == Game.GameModeType.LevelSelect) {
+        } else if (Game.Instance.GameMode == Game.GameModeType.SingleRace) {
             Game.Instance.StartLevelSelect(-1);
         }
     }
@@ -340,7 +341,7 @@ public class Player : MonoBehaviour, IPlayerRecorder {
                     if (Players.Instance.NoPlayers) {
                         if (Level.Current.PlayingInEditMode) {
                             Game.Instance.RestartLevel();
-                        } else if (Game.Instance.GameMode == Game.GameModeType.LevelSelect) {
+                        } else if (Game.Instance.GameMode == Game.GameModeType.SingleRace) {
                             Game.Instance.StartLevelSelect(-1);
                         } else {
                             Game.Instance.RestartLevel();

@@ -168,7 +168,7 @@ public class WidgetPlacement : Widget
 		// Every player's input drives the same placement.
 		for (int i = 0; i < Singleton<Players>.Instance.PlayerList.Length; ++i)
 		{
-			Player player = Singleton<Players>.Instance.PlayerList[i].PlayerInput;
+			Rewired.Player player = Singleton<Players>.Instance.PlayerList[i].PlayerInput;
 			
 			if (player.GetButtonDown("PlaceObject"))
 			{

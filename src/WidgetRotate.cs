@@ -93,7 +93,7 @@ public class WidgetRotate : Widget
 		
 		for (int i = 0; i < Singleton<Players>.Instance.PlayerList.Length; ++i)
 		{
-			Player player = Singleton<Players>.Instance.PlayerList[i].PlayerInput;
+			Rewired.Player player = Singleton<Players>.Instance.PlayerList[i].PlayerInput;
 			
 			if (player.GetButtonDown("PlaceObject"))
 			{

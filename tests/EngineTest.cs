@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is static state shared by every test.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a clean engine with its saved data in a folder of its own, and fails if
+/// the game threw while it ran.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "engine-test-" + Guid.NewGuid().ToString("N"));
+    readonly List<string> exceptions = new List<string>();
+
+    protected EngineTest()
+    {
+        PlayerLoop.Reset();
+        Application.persistentDataPath = DataPath;
+        Application.streamingAssetsPath = Path.Combine(DataPath, "StreamingAssets");
+        Application.logMessageReceived += OnLog;
+    }
+
+    void OnLog(string message, string stackTrace, LogType type)
+    {
+        if (type == LogType.Exception)
+        {
+            exceptions.Add(message + "\n" + stackTrace);
+        }
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        PlayerLoop.Reset();
+        if (Directory.Exists(DataPath))
+        {
+            Directory.Delete(DataPath, true);
+        }
+        Assert.Empty(exceptions);
+    }
+}
