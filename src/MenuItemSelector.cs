@@ -63,7 +63,7 @@ public class MenuItemSelector : ListSelector
 	{
 		menuItems = GetComponentsInChildren<MenuItemBase>();
 
-		originalQuitText = UIManager.Instance.QuitFade.GetComponentInChildren<UnityEngine.UI.Text>().text;
+		originalQuitText = UIManager.Instance.QuitFade.GetComponentInChildren<UnityEngine.UI.Text>(true).text;
 
 		if (MakeActiveOnStart && Game.Instance != null)
 		{
@@ -152,7 +152,7 @@ public class MenuItemSelector : ListSelector
 			// The farewell text swaps in just before the quit, at 0.9 seconds.
 			if (quitTimer > 0.9f)
 			{
-				UIManager.Instance.QuitFade.GetComponentInChildren<UnityEngine.UI.Text>().text = currentQuitMessage;
+				UIManager.Instance.QuitFade.GetComponentInChildren<UnityEngine.UI.Text>(true).text = currentQuitMessage;
 			}
 
 			if (quitTimer > 1)
@@ -287,7 +287,7 @@ public class MenuItemSelector : ListSelector
 		quitting = false;
 		quitTimer = 0;
 
-		UIManager.Instance.QuitFade.GetComponentInChildren<UnityEngine.UI.Text>().text = originalQuitText;
+		UIManager.Instance.QuitFade.GetComponentInChildren<UnityEngine.UI.Text>(true).text = originalQuitText;
 
 		UIManager.Instance.QuitFade.SetActive(false);
 		var color = UIManager.Instance.QuitFade.GetComponent<UnityEngine.UI.Image>().color;

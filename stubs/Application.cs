@@ -20,9 +20,18 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        /// <summary>Settable (stand-in only), so tests and the host can choose where saved data goes.</summary>
-        public static string persistentDataPath { get; set; } =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-standin");
+        static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-standin");
+
+        /// <summary>Made when first asked for; settable (stand-in only), so tests and the host can choose where saved data goes.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                Directory.CreateDirectory(dataPath);
+                return dataPath;
+            }
+            set { dataPath = value; }
+        }
 
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
@@ -46,7 +55,7 @@ namespace UnityEngine
 
         internal static void Log(LogType type, string message, string stackTrace)
         {
-            Console.Error.WriteLine(type == LogType.Log ? message : type + ": " + message);
+            Console.Error.WriteLine(type == LogType.Log ? message : type + ": " + message + (type == LogType.Exception ? "\n" + stackTrace : ""));
             logMessageReceived?.Invoke(message, stackTrace, type);
         }
     }
@@ -105,7 +114,6 @@ namespace UnityEngine
 
         public static void Save()
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
             List<string> lines = new List<string>();
             foreach (KeyValuePair<string, object> p in Values)
             {

@@ -107,6 +107,8 @@ namespace UnityEngine
             Shader.Reset();
             PlayerPrefs.Reset();
             UnityEngine.Analytics.Analytics.Events.Clear();
+            AudioListener.volume = 1;
+            Screen.SetResolution(1366, 768, false);
             Application.QuitRequested = false;
         }
     }

@@ -4,6 +4,8 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color = Color.white;
+
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public class Text : Graphic

@@ -36,9 +36,9 @@ namespace PlayerRecorder
             recorder = _recorder;
         }
         /// <summary>
-        /// The private setter keeps XmlSerializer from writing this, so it is zero on any loaded
-        /// session.
+        /// XmlIgnore keeps XmlSerializer from writing this, so it is zero on any loaded session.
         /// </summary>
+        [XmlIgnore]
         public float LastRecordTime { get; private set; }   // the last game time that this session dumped a state
         public IPlayerRecorder Recorder
         {

@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The console's commands, as the engine and a player would do them: keys and pads pressed,
+/// contacts reported, time passing, and what the screen shows.
+/// </summary>
+public static class Host
+{
+    /// <summary>Called after every frame; the program uses it to keep about 60 frames a second.</summary>
+    public static Action AfterFrame;
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count && !Application.QuitRequested; i++)
+        {
+            PlayerLoop.RunFrame();
+            AfterFrame?.Invoke();
+        }
+    }
+
+    public static void Wait(float seconds)
+    {
+        Frames(Mathf.CeilToInt(seconds / PlayerLoop.FrameTime - 0.001f));
+    }
+
+    /// <summary>Runs one command from its next frame on; returns what it prints.</summary>
+    public static string Run(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return "";
+        }
+        string rest = string.Join(" ", words.Skip(1));
+        switch (words[0])
+        {
+            case "look":
+                return Look();
+            case "wait":
+                Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+                return "";
+            case "pad":
+                return Pad(words, 1, true, true);
+            case "touch":
+                return Touch(int.Parse(words[1]), string.Join(" ", words.Skip(2)));
+            case "hold":
+            case "release":
+                bool held = words[0] == "hold";
+                if (words.Length > 1 && words[1] == "pad")
+                {
+                    return Pad(words, 2, held, false);
+                }
+                return Key(rest, held, false);
+            default:
+                return Key(words[0], true, true);
+        }
+    }
+
+    static string Key(string name, bool held, bool tap)
+    {
+        KeyCode key;
+        if (!Enum.TryParse(name, true, out key))
+        {
+            return "unknown command or key: " + name;
+        }
+        Input.SetKey(key, held);
+        Frames(1);
+        if (tap)
+        {
+            Input.SetKey(key, false);
+            Frames(1);
+        }
+        return "";
+    }
+
+    static string Pad(string[] words, int at, bool held, bool tap)
+    {
+        int player;
+        if (words.Length < at + 2 || !int.TryParse(words[at], out player))
+        {
+            return "usage: pad N ACTION";
+        }
+        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(player);
+        string action = string.Join(" ", words.Skip(at + 1));
+        pad.SetButton(action, held);
+        Frames(1);
+        if (tap)
+        {
+            pad.SetButton(action, false);
+            Frames(1);
+        }
+        return "";
+    }
+
+    /// <summary>The physics engine's part: player N's bike frame touches the nearest object so named.</summary>
+    static string Touch(int player, string name)
+    {
+        Player rider = Players.Instance != null && player < Players.Instance.PlayerList.Length ? Players.Instance.PlayerList[player] : null;
+        if (rider == null || rider.Bike == null)
+        {
+            return "player " + player + " has no bike";
+        }
+        Collider frame = rider.Bike.Frame.GetComponent<Collider>();
+        Collider target = UnityEngine.Object.FindObjectsOfType<Collider>()
+            .Where(c => c.name == name && c.enabled && Player.GetFrom(c.transform) != rider)
+            .OrderBy(c => Vector3.Distance(c.transform.position, frame.transform.position))
+            .FirstOrDefault();
+        if (target == null)
+        {
+            return "nothing named " + name;
+        }
+        Physics.ReportContact(frame, target);
+        Frames(1);
+        if (frame != null && target != null)
+        {
+            Physics.ReportSeparation(frame, target);
+        }
+        Frames(1);
+        return "";
+    }
+
+    /// <summary>What a screen would show.</summary>
+    public static string Look()
+    {
+        List<string> lines = new List<string>();
+        List<string> scenes = new List<string>();
+        for (int i = 0; i < SceneManager.sceneCount; i++)
+        {
+            scenes.Add(SceneManager.GetSceneAt(i).name);
+        }
+        lines.Add("scenes: " + string.Join(", ", scenes));
+
+        Game game = Game.Instance;
+        if (game != null)
+        {
+            lines.Add(string.Format("game: {0}, {1}{2}{3}, time scale {4:0.##}", game.CurrentState, game.GameMode,
+                game.RoundStarted ? ", round started" : "", game.IsPaused ? ", paused" : "", Time.timeScale));
+        }
+        if (Music.Instance != null && Music.Instance.CurrentAudioClip != null)
+        {
+            lines.Add("music: " + Music.Instance.CurrentAudioClip.name);
+        }
+        lines.Add("cameras: " + string.Join(", ", Camera.allCameras.Where(c => c.name != "UICamera").Select(CameraName)));
+
+        MenuItemSelector menu = game != null ? game.CurrentMenuSelector as MenuItemSelector : null;
+        if (menu != null && menu.isActiveAndEnabled)
+        {
+            lines.Add("selected: " + menu.GetComponentsInChildren<MenuItemBase>()[menu.Index].name);
+        }
+        LevelSelector levelSelect = game != null ? game.CurrentMenuSelector as LevelSelector : null;
+        if (levelSelect != null)
+        {
+            lines.Add(string.Format("selected: world {0}, level {1}", levelSelect.WorldIndex + 1, levelSelect.LevelIndex + 1));
+        }
+
+        List<string> texts = UnityEngine.Object.FindObjectsOfType<Text>()
+            .Where(t => t.enabled && !string.IsNullOrEmpty(t.text))
+            .Select(t => t.text.Replace("\n", " / ")).ToList();
+        lines.Add("texts: " + string.Join(" | ", texts));
+
+        if (Players.Instance != null)
+        {
+            foreach (Player p in Players.Instance.ActivePlayerList)
+            {
+                string bike = p.Bike != null ? p.Bike.Name : p.BikeSelector != null ? "choosing" : "none";
+                lines.Add(string.Format("player {0} {1}: {2}, {3}, score {4}, coins {5}, bike {6}", p.PlayerID, p.Name,
+                    p.Ready ? "ready" : "not ready", p.Alive ? "alive" : "not alive", p.Score, p.Coins, bike));
+            }
+        }
+        return string.Join(Environment.NewLine, lines);
+    }
+
+    static string CameraName(Camera c)
+    {
+        Rect r = c.rect;
+        string owner = c.transform.parent != null ? c.transform.parent.name + "/" : "";
+        return r.width == 1 && r.height == 1 ? owner + c.name : string.Format("{0}{1} [{2:0.##} {3:0.##} {4:0.##} {5:0.##}]", owner, c.name, r.x, r.y, r.width, r.height);
+    }
+}

@@ -1,0 +1,99 @@
+using UnityEngine;
+using Xunit;
+
+public class MenuTests : PlayTest
+{
+    [Fact]
+    public void StartShowsTheMainMenuWithSavedOptionsApplied()
+    {
+        PlayerPrefs.SetInt("options-resolution-width", 800);
+        PlayerPrefs.SetInt("options-resolution-height", 600);
+        PlayerPrefs.SetFloat("options-soundvolume", 0.25f);
+        PlayerPrefs.SetFloat("options-musicvolume", 0.5f);
+        PlayerPrefs.SetInt("options-ai-mode", (int)Game.AIMode.None);
+        PlayerPrefs.Save();
+
+        Boot();
+
+        string look = Look();
+        Assert.Contains("main-menu", look);
+        Assert.Contains("prefab-store", look);
+        Assert.Contains("game: Menu", look);
+        Assert.Contains("music: Menu", look);
+        Assert.Contains("Single Race | One level, with the best times kept | Grand Prix", look);
+        Assert.Contains("| Remix |", look);
+        Assert.Equal(new[] { 800, 600 }, new[] { Screen.width, Screen.height });
+        Assert.Equal(0.25f, AudioListener.volume);
+        Assert.Equal(0.5f, Music.Instance.GetComponent<AudioSource>().volume);
+        Assert.Equal(Game.AIMode.None, Game.Instance.CurrentAIMode);
+    }
+
+    [Fact]
+    public void MenusMoveOpenAndGoBack()
+    {
+        Boot();
+
+        Do("UpArrow");
+        Assert.Contains("selected: Remix", Look());
+        Do("DownArrow", "DownArrow");
+        Assert.Contains("selected: GrandPrix", Look());
+
+        Do("Return", "wait 0.2");
+        Assert.Contains("world-select", Look());
+        Assert.Contains("selected: World1", Look());
+        Do("DownArrow", "DownArrow", "DownArrow");
+        Assert.Contains("selected: World1", Look());
+        Do("Escape", "wait 0.2");
+        Assert.Contains("main-menu", Look());
+
+        Do("Tab", "wait 0.2");
+        Assert.Contains("options", Look());
+        Do("Escape", "wait 0.2");
+        Assert.Contains("main-menu", Look());
+
+        Game.Instance.StartCredits();
+        Do("wait 0.2");
+        Assert.Contains("Thanks for playing", Look());
+        Do("Escape", "wait 0.2");
+        Assert.Contains("selected: SingleRace", Look());
+    }
+
+    [Fact]
+    public void HoldingBackOnTheMainMenuQuitsAfterASecondUnlessLetGo()
+    {
+        Boot();
+
+        Do("hold Escape", "wait 0.5");
+        Assert.Contains("Hold to quit", Look());
+        Do("release Escape");
+        Assert.DoesNotContain("Hold to quit", Look());
+        Assert.False(Application.QuitRequested);
+
+        Do("hold Escape", "wait 0.95");
+        Assert.False(Application.QuitRequested);
+        Assert.DoesNotContain("Hold to quit", Look());
+        Do("wait 0.1");
+        Assert.True(Application.QuitRequested);
+    }
+
+    [Fact]
+    public void MenuSelectionSkipsUnselectableItemsAndRebuildsAfterARemovedOne()
+    {
+        Boot();
+        Do("DownArrow", "Return", "wait 0.2");
+        MenuItemSelector worlds = (MenuItemSelector)Game.Instance.CurrentMenuSelector;
+
+        Do("UpArrow");
+        Assert.Equal(2, worlds.Index);
+        Do("DownArrow");
+        Assert.Equal(0, worlds.Index);
+
+        Do("DownArrow");
+        worlds.GetComponentsInChildren<MenuItemBase>()[1].RemoveOnSelect = true;
+        Do("Return");
+        Assert.Equal(0, worlds.Index);
+        Assert.Equal(new[] { "World1", "World3", "World4" }, System.Array.ConvertAll(worlds.GetComponentsInChildren<MenuItemBase>(), i => i.name));
+        Do("DownArrow");
+        Assert.Contains("selected: World3", Look());
+    }
+}
