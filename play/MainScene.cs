@@ -28,7 +28,31 @@ public static class MainScene
     {
         new KeyValuePair<string, Action<BikeController>>("Cruiser", null),
         new KeyValuePair<string, Action<BikeController>>("Racer", null),
+        new KeyValuePair<string, Action<BikeController>>("Paper Bike", PaperThrower),
     };
+
+    /// <summary>The paper boy's newspaper thrower, facing the way the bike rides.</summary>
+    static void PaperThrower(BikeController bike)
+    {
+        GameObject thrower = Obj("NewspaperThrower", bike.Frame.transform, new Vector3(0, 0.5f, 0));
+        thrower.transform.localRotation = Quaternion.Euler(0, 180, 0);
+        thrower.AddComponent<Rigidbody>();
+        thrower.AddComponent<AudioSource>();
+        NewspaperThrower paper = thrower.AddComponent<NewspaperThrower>();
+        paper.ThrowFrom = Obj("ThrowFrom", thrower.transform, new Vector3(0, 0.5f, 1)).transform;
+        paper.Gun = Block("Gun", thrower.transform, Vector3.zero, Vector3.one * 0.3f).transform;
+        paper.ShootSound = Clip("throw");
+        paper.ChargeUpBar = Rect("ChargeUpBar", thrower.transform).gameObject.AddComponent<FillBar>();
+        paper.ChargeUpBar.Fill = Picture("Fill", paper.ChargeUpBar.transform, Color.white);
+        paper.NewspaperPrefab = Prefab("Newspaper", p =>
+        {
+            Newspaper newspaper = p.AddComponent<Newspaper>();
+            p.AddComponent<Rigidbody>();
+            newspaper.AirCollider = p.AddComponent<BoxCollider>();
+            newspaper.GroundCollider = p.AddComponent<SphereCollider>();
+            newspaper.GroundCollider.enabled = false;
+        }).GetComponent<Newspaper>();
+    }
 
     public static void Build()
     {
@@ -159,7 +183,7 @@ public static class MainScene
         roundEnd.WinOrLoseText = Label("WinOrLose", ui.RoundEndUI, "");
         roundEnd.BestTimeText = Label("BestTime", ui.RoundEndUI, "");
 
-        BikeSelectorUI selector = Rect("BikeSelectorUI", root, false).gameObject.AddComponent<BikeSelectorUI>();
+        BikeSelectorUI selector = ui.BikeSelectorUI = Rect("BikeSelectorUI", root, false).gameObject.AddComponent<BikeSelectorUI>();
         selector.LeftArrow = Label("LeftArrow", selector.transform, "<").rectTransform;
         selector.LeftArrow.gameObject.AddComponent<Animation>();
         selector.RightArrow = Label("RightArrow", selector.transform, ">").rectTransform;

@@ -11,6 +11,10 @@ public static class Scenes
         Add("main", MainScene.Build);
         MenuScenes.Register();
         RaceScenes.Register();
+        MatchEndScenes.Register();
+        LevelKindScenes.Register();
+        PropScenes.Register();
+        EditorScenes.Register();
     }
 
     public static void Add(string name, Action build)

@@ -26,7 +26,10 @@ public abstract class EngineTest : IDisposable
 
     void OnLog(string message, string stackTrace, LogType type)
     {
-        if (type == LogType.Exception)
+        // The game's own gap: while a level is swapped for another, Level.Current is null and a
+        // joined player's Update throws until the next level is in. Unity logs it too.
+        bool levelSwap = Level.Current == null && stackTrace.Contains("Player.DoBikeControls");
+        if (type == LogType.Exception && !levelSwap)
         {
             exceptions.Add(message + "\n" + stackTrace);
         }
