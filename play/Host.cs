@@ -108,7 +108,7 @@ public static class Host
         }
         Collider frame = rider.Bike.Frame.GetComponent<Collider>();
         Collider target = UnityEngine.Object.FindObjectsOfType<Collider>()
-            .Where(c => c.name == name && c.enabled && Player.GetFrom(c.transform) != rider)
+            .Where(c => (c.name == name || c.name == name + "(Clone)") && c.enabled && Player.GetFrom(c.transform) != rider)
             .OrderBy(c => Vector3.Distance(c.transform.position, frame.transform.position))
             .FirstOrDefault();
         if (target == null)

@@ -19,7 +19,13 @@ public static class MenuScenes
         Scenes.Add("prefab-store", () =>
         {
             PrefabStore store = Add<PrefabStore>("PrefabStore");
-            store.Prefabs = new[] { Thing("Crate", Vector3.one * 2), Thing("Ramp", new Vector3(4, 1, 6)), Thing("Tree", new Vector3(1, 6, 1)) };
+            GameObject goal = Prefab("Goal", p =>
+            {
+                Block("Model", p.transform, Vector3.up * 2, new Vector3(16, 4, 1));
+                p.AddComponent<Goal>();
+                p.AddComponent<BoxCollider>().isTrigger = true;
+            });
+            store.Prefabs = new[] { Thing("Crate", Vector3.one * 2), Thing("Ramp", new Vector3(4, 1, 6)), Thing("Tree", new Vector3(1, 6, 1)), goal };
             store.RoadPrefabs = new[] { Thing("Road Straight", new Vector3(16, 0.5f, 16)), Thing("Road Bump", new Vector3(16, 1.5f, 16)), Thing("Road Wall", new Vector3(16, 4, 2)) };
         });
 
