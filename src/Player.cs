@@ -711,15 +711,16 @@ public class Player : MonoBehaviour, IPlayerRecorder {
         joined = false;
         spawnPoint = null;
 
-        // A player who joins late gets the lowest current score minus 2, never less than 0. If the
-        // active list is empty, minScore stays at int.MaxValue and the score becomes int.MaxValue
-        // - 2.
+        // A player who joins late gets the lowest score of the others minus 2, never less than 0;
+        // the first to join gets 0. This player is already in the active list, so it is skipped.
         int minScore = int.MaxValue;
         for (int i = 0; i < Players.Instance.ActivePlayerList.Count; i ++) {
-            minScore = Mathf.Min(Players.Instance.ActivePlayerList[i].Score, minScore);
+            if (Players.Instance.ActivePlayerList[i] != this) {
+                minScore = Mathf.Min(Players.Instance.ActivePlayerList[i].Score, minScore);
+            }
         }
 
-        Score = Mathf.Max(minScore - 2, 0);
+        Score = minScore == int.MaxValue ? 0 : Mathf.Max(minScore - 2, 0);
     }
 
     public void OnDeactivate() {
