@@ -157,6 +157,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The first active object so named in a loaded scene.</summary>
+        public static GameObject Find(string name)
+        {
+            return Engine.Objects.Find(go => go.name == name && Engine.IsLive(go) && go.activeInHierarchy);
+        }
+
         public GameObject gameObject { get { return this; } }
         public Transform transform { get { return transformField; } }
         public bool activeSelf { get { return activeField; } }
