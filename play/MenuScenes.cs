@@ -23,7 +23,10 @@ public static class MenuScenes
             {
                 Block("Model", p.transform, Vector3.up * 2, new Vector3(16, 4, 1));
                 p.AddComponent<Goal>();
-                p.AddComponent<BoxCollider>().isTrigger = true;
+                BoxCollider trigger = p.AddComponent<BoxCollider>();
+                trigger.isTrigger = true;
+                trigger.center = Vector3.up * 2;
+                trigger.size = new Vector3(16, 4, 1);
             });
             store.Prefabs = new[] { Thing("Crate", Vector3.one * 2), Thing("Ramp", new Vector3(4, 1, 6)), Thing("Tree", new Vector3(1, 6, 1)), goal };
             store.RoadPrefabs = new[] { Thing("Road Straight", new Vector3(16, 0.5f, 16)), Thing("Road Bump", new Vector3(16, 1.5f, 16)), Thing("Road Wall", new Vector3(16, 4, 2)) };
