@@ -20,7 +20,7 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-standin");
+        static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "unity-standin");
 
         /// <summary>Made when first asked for; settable (stand-in only), so tests and the host can choose where saved data goes.</summary>
         public static string persistentDataPath
@@ -50,6 +50,7 @@ namespace UnityEngine
                     Engine.Call(mb, "OnApplicationQuit");
                 }
             }
+            PlayerPrefs.Save(); // Unity writes PlayerPrefs to disk when the application quits
             QuitRequested = true;
         }
 
