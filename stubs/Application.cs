@@ -50,6 +50,7 @@ namespace UnityEngine
                     Engine.Call(mb, "OnApplicationQuit");
                 }
             }
+            PlayerPrefs.Save(); // Unity writes PlayerPrefs to disk when the application quits
             QuitRequested = true;
         }
 
