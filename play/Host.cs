@@ -164,6 +164,10 @@ public static class Host
             .Select(t => t.text.Replace("\n", " / ")).ToList();
         lines.Add("texts: " + string.Join(" | ", texts));
 
+        foreach (Renderer ghost in UnityEngine.Object.FindObjectsOfType<Renderer>().Where(r => r.name.EndsWith("Ghost(Clone)")))
+        {
+            lines.Add("ghost: " + ghost.name.Replace("(Clone)", "") + " at " + ghost.transform.position);
+        }
         if (Players.Instance != null)
         {
             foreach (Player p in Players.Instance.ActivePlayerList)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,17 @@ public abstract class EngineTest : IDisposable
 
     protected EngineTest()
     {
+        // Each test is a fresh run of the program: the game's static events start empty.
+        foreach (Type type in typeof(Game).Assembly.GetTypes())
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+        }
         PlayerLoop.Reset();
         Application.persistentDataPath = DataPath;
         Application.streamingAssetsPath = Path.Combine(DataPath, "StreamingAssets");
