@@ -27,9 +27,16 @@ public static class MainScene
     public static readonly List<KeyValuePair<string, Action<BikeController>>> Bikes = new List<KeyValuePair<string, Action<BikeController>>>
     {
         new KeyValuePair<string, Action<BikeController>>("Cruiser", null),
-        new KeyValuePair<string, Action<BikeController>>("Racer", null),
+        new KeyValuePair<string, Action<BikeController>>("Racer", RacerParts),
         new KeyValuePair<string, Action<BikeController>>("Paper Bike", PaperThrower),
     };
+
+    /// <summary>The racer's bumper scores its rider a coin when hit; its frame carries a GravityItem.</summary>
+    static void RacerParts(BikeController bike)
+    {
+        Add<BoxCollider>("Bumper", bike.Front.transform).gameObject.AddComponent<ScoreForOwnedPlayer>();
+        bike.Frame.AddComponent<GravityItem>();
+    }
 
     /// <summary>The paper boy's newspaper thrower, facing the way the bike rides.</summary>
     static void PaperThrower(BikeController bike)

@@ -162,13 +162,12 @@ public class PropTests : LevelPlayTest
     [Fact]
     public void ABikePartScoresItsOwnerAndAGravityItemSetsTheBikesUp()
     {
-        Ride("mushrooms");
-        BoxCollider bumper = Parts.Add<BoxCollider>("Bumper", Rider(0).Bike.Front.transform);
-        bumper.gameObject.AddComponent<ScoreForOwnedPlayer>();
-        Physics.ReportContact(Part("Ground").GetComponent<Collider>(), bumper);
-        Assert.Contains("coins 1", Look());
+        Boot("mushrooms");
+        Do("Space", "RightArrow", "Return", "Return", "pad 1 Menu Enter", "wait 0.1", "pad 1 Menu Enter", "Return");
+        Do("touch 1 Bumper");
+        Assert.Equal(new[] { 1, 0 }, new[] { Rider(0).Coins, Rider(1).Coins });
 
-        Rider(0).Bike.Frame.AddComponent<GravityItem>().Up = Vector3.right;
+        Rider(0).Bike.Frame.GetComponent<GravityItem>().Up = Vector3.right;
         Do("wait 0.1");
         Assert.Equal(Vector3.right, Rider(0).Bike.CurrentUp);
     }
