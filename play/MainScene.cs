@@ -126,7 +126,8 @@ public static class MainScene
         players.DeathTextPrefab = Prefab("DeathText", p => p.AddComponent<Text>());
         players.PlayerCameraPrefab = Prefab("PlayerCamera", p =>
         {
-            p.AddComponent<Camera>();
+            // Each player's camera adds its own layer to this; the other players' layers stay unseen.
+            p.AddComponent<Camera>().cullingMask = ~(15 << LayerMask.NameToLayer("Player1"));
             p.AddComponent<BikeCamera>().UICamera = Add<Camera>("UICamera", p.transform);
         });
         players.TutorialPedalPrefab = Prefab("PedalTutorial", p =>

@@ -206,6 +206,8 @@ public class LevelKindTests : PlayTest
         int layer = LayerMask.NameToLayer("Player1");
         Assert.Equal(new[] { layer }, MarkerLayers(0));
         Assert.Equal(new[] { layer + 1 }, MarkerLayers(1));
+        // Each camera sees its own player's layer only.
+        Assert.Equal(new[] { 1, 2 }, new[] { 0, 1 }.Select(i => (Rider(i).Camera.cullingMask >> layer) & 3));
 
         // The physics engine's part: the bike moves, and later the ball rolls into a goal.
         Rider(0).Bike.Frame.GetComponent<Rigidbody>().velocity = new Vector3(1, 0, 8);
