@@ -160,6 +160,34 @@ public class LevelKindTests : PlayTest
         Assert.Equal("Not a Bicycle!", Result(1));
     }
 
+    class CountedLevel : LevelTimed
+    {
+        public static int Calls;
+
+        protected override void TimesUp()
+        {
+            Calls++;
+            base.TimesUp();
+        }
+    }
+
+    [Fact]
+    public void TimeRunsOnlyOnceTheRoundIsOnEndsOnceAndTiesAllWin()
+    {
+        CountedLevel.Calls = 0;
+        Scenes.Add("counted", () => Levels.Make<CountedLevel>("Counted", Music.TrackName.World3A).RoundTime = 5);
+        Boot("counted");
+        Do("wait 6");
+        Assert.Equal(0, CountedLevel.Calls);
+
+        Join(2);
+        Do("wait 5.1");
+        Assert.Equal(1, CountedLevel.Calls);
+        Do("wait 2");
+        Assert.Equal(1, CountedLevel.Calls);
+        Assert.Equal(new[] { "Bicycle!", "Bicycle!" }, new[] { Result(0), Result(1) });
+    }
+
     [Fact]
     public void LoseAtEndEndsWithNoWinner()
     {

@@ -96,4 +96,22 @@ public class MenuTests : PlayTest
         Do("DownArrow");
         Assert.Contains("selected: World3", Look());
     }
+
+    [Fact]
+    public void LevelSelectWrapsAndBringsASavedWorldOutOfRangeIntoRange()
+    {
+        Boot();
+        Save.SaveLastSelectedLevel(7, 9);
+        Game.Instance.StartLevelSelect();
+        Do("wait 0.3");
+        Assert.Contains("selected: world 4, level 3", Look());
+
+        Do("DownArrow");
+        Assert.Contains("selected: world 1, level 3", Look());
+        Do("RightArrow");
+        Assert.Contains("selected: world 1, level 1", Look());
+        Do("LeftArrow", "UpArrow", "wait 0.3");
+        Assert.Contains("selected: world 4, level 3", Look());
+        Assert.Contains("remix-coins", Look());
+    }
 }
