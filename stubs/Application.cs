@@ -36,7 +36,6 @@ namespace UnityEngine
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
 
         /// <summary>Stand-in only: set by Quit, so the host's loop ends.</summary>
         public static bool QuitRequested { get; set; }
@@ -110,7 +109,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
         public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()

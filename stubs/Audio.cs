@@ -19,7 +19,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1;
-        public float pitch = 1;
         public bool ignoreListenerVolume;
         [NonSerialized] float timeField;
         [NonSerialized] bool playing;
@@ -84,6 +83,5 @@ namespace UnityEngine
 
     public class AudioLowPassFilter : Behaviour
     {
-        public float cutoffFrequency = 5000;
     }
 }

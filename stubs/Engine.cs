@@ -13,10 +13,8 @@ namespace UnityEngine
 
         public static float time { get { return Engine.InFixedUpdate ? fixedTimeField : timeField; } }
         public static float deltaTime { get { return Engine.InFixedUpdate ? fixedDeltaTime : deltaField; } }
-        public static float fixedTime { get { return fixedTimeField; } }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }

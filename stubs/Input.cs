@@ -49,7 +49,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return now.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return now.Contains(key) && !before.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !now.Contains(key) && before.Contains(key); }
-        public static bool anyKey { get { return now.Count > 0; } }
         public static bool anyKeyDown { get { return !now.IsSubsetOf(before); } }
     }
 

@@ -172,8 +172,7 @@ namespace UnityEngine
             get { return activeField && !destroyed && (transformField.parent == null || transformField.parent.gameObject.activeInHierarchy); }
         }
 
-        /// <summary>Stand-in only: true when this object is a prefab.</summary>
-        public bool isPrefab { get { return prefab; } }
+        internal bool isPrefab { get { return prefab; } }
 
         public Scene scene { get { return new Scene(sceneData); } }
 

@@ -16,11 +16,9 @@ namespace UnityEngine
     {
         public float mass = 1;
         public float drag;
-        public float angularDrag = 0.05f;
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public bool isKinematic;
-        public bool useGravity = true;
         public float maxAngularVelocity = 7;
 
         public Vector3 position
@@ -206,7 +204,7 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetIgnoreCollision(Collider a, Collider b)
+        static bool GetIgnoreCollision(Collider a, Collider b)
         {
             return ignored.Contains((a, b));
         }
@@ -295,8 +293,6 @@ namespace UnityEngine
     {
         public JointSpring spring;
         public JointLimits limits;
-        public bool useSpring;
-        public bool useLimits;
     }
 
     public class FixedJoint : Joint

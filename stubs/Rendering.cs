@@ -41,9 +41,6 @@ namespace UnityEngine
         public RenderTexture targetTexture;
         public DepthTextureMode depthTextureMode;
 
-        /// <summary>Stand-in only: how many times Render was called.</summary>
-        [NonSerialized] public int RenderCount;
-
         public static Camera current { get; private set; }
 
         /// <summary>The enabled cameras of loaded scenes.</summary>
@@ -59,7 +56,6 @@ namespace UnityEngine
 
         public void Render()
         {
-            RenderCount++;
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
@@ -217,8 +213,6 @@ namespace UnityEngine
         public static void SetGlobalVector(string name, Vector4 value) { globals[name] = value; }
         public static void SetGlobalColor(string name, Color value) { globals[name] = value; }
         public static float GetGlobalFloat(string name) { return globals.TryGetValue(name, out object v) && v is float f ? f : 0; }
-        public static Vector4 GetGlobalVector(string name) { return globals.TryGetValue(name, out object v) && v is Vector4 f ? f : default(Vector4); }
-        public static Color GetGlobalColor(string name) { return globals.TryGetValue(name, out object v) && v is Color f ? f : default(Color); }
 
         internal static void Reset()
         {
@@ -258,7 +252,6 @@ namespace UnityEngine
         public float GetFloat(string name) { return Get<float>(name); }
         public void SetVector(string name, Vector4 value) { values[name] = value; }
         public Vector4 GetVector(string name) { return Get<Vector4>(name); }
-        public void SetColor(string name, Color value) { values[name] = value; }
         public void SetTexture(string name, Texture value) { values[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name); }
         public void SetTextureOffset(string name, Vector2 value) { values[name + "_ST"] = value; }
@@ -270,17 +263,8 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        /// <summary>Stand-in only: the material of the last Blit.</summary>
-        public static Material LastBlitMaterial { get; private set; }
-
-        public static void Blit(Texture source, RenderTexture dest)
-        {
-            LastBlitMaterial = null;
-        }
-
         public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
-            LastBlitMaterial = mat;
         }
     }
 

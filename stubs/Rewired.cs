@@ -50,7 +50,7 @@ namespace Rewired
     public sealed class Player
     {
         /// <summary>Player 0's keyboard: each action's keys, with the axis value a key gives.</summary>
-        public static readonly Dictionary<string, KeyValuePair<KeyCode, float>[]> KeyTable = new Dictionary<string, KeyValuePair<KeyCode, float>[]>
+        static readonly Dictionary<string, KeyValuePair<KeyCode, float>[]> KeyTable = new Dictionary<string, KeyValuePair<KeyCode, float>[]>
         {
             { "Menu Up", Keys(KeyCode.UpArrow, 1) },
             { "Menu Down", Keys(KeyCode.DownArrow, 1) },

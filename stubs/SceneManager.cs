@@ -7,8 +7,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1 : 0; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
 
@@ -37,11 +35,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return data?.name; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-
-        public bool IsValid()
-        {
-            return data != null;
-        }
 
         public GameObject[] GetRootGameObjects()
         {
