@@ -37,9 +37,9 @@ public static class MenuScenes
             MenuItemSelector menu = Menu("MainMenu", Music.TrackName.Menu, null);
             menu.QuitOnBack = true;
             menu.OptionsEnabled = true;
-            Main(menu, MenuItemMain.ActionType.SingleRace, "Single Race", "One level, with the best times kept");
-            Main(menu, MenuItemMain.ActionType.GrandPrix, "Grand Prix", "Every level of a world; the top score wins");
-            Main(menu, MenuItemMain.ActionType.Remix, "Remix", "Random levels of the Remix world");
+            MainItem(menu, MenuItemMain.ActionType.SingleRace, "Single Race", "One level, with the best times kept");
+            MainItem(menu, MenuItemMain.ActionType.GrandPrix, "Grand Prix", "Every level of a world; the top score wins");
+            MainItem(menu, MenuItemMain.ActionType.Remix, "Remix", "Random levels of the Remix world");
         });
 
         Scenes.Add("world-select", () =>
@@ -100,7 +100,7 @@ public static class MenuScenes
         return item;
     }
 
-    static void Main(MenuItemSelector menu, MenuItemMain.ActionType action, string title, string description)
+    static void MainItem(MenuItemSelector menu, MenuItemMain.ActionType action, string title, string description)
     {
         MenuItemMain item = Item<MenuItemMain>(menu, action.ToString(), title);
         item.Action = action;
