@@ -69,14 +69,7 @@ public static class Host
         {
             return "unknown command or key: " + name;
         }
-        Input.SetKey(key, held);
-        Frames(1);
-        if (tap)
-        {
-            Input.SetKey(key, false);
-            Frames(1);
-        }
-        return "";
+        return Press(h => Input.SetKey(key, h), held, tap);
     }
 
     static string Pad(string[] words, int at, bool held, bool tap)
@@ -88,11 +81,17 @@ public static class Host
         }
         Rewired.Player pad = Rewired.ReInput.players.GetPlayer(player);
         string action = string.Join(" ", words.Skip(at + 1));
-        pad.SetButton(action, held);
+        return Press(h => pad.SetButton(action, h), held, tap);
+    }
+
+    /// <summary>Holds or lets go from the next frame; a tap is held for one frame, then let go for one.</summary>
+    static string Press(Action<bool> hold, bool held, bool tap)
+    {
+        hold(held);
         Frames(1);
         if (tap)
         {
-            pad.SetButton(action, false);
+            hold(false);
             Frames(1);
         }
         return "";
