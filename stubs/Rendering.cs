@@ -75,6 +75,7 @@ namespace UnityEngine
         {
             List<Camera> cameras = new List<Camera>(allCameras);
             cameras.Sort((a, b) => a.depth.CompareTo(b.depth));
+            List<Renderer> renderers = Engine.Live<Renderer>();
             foreach (Camera cam in cameras)
             {
                 if (cam.destroyed || !cam.enabled || !cam.gameObject.activeInHierarchy)
@@ -91,7 +92,7 @@ namespace UnityEngine
                         Engine.Call(mb, "OnRenderImage", source, new RenderTexture(Screen.width, Screen.height, 24));
                     }
                 }
-                foreach (Renderer r in Engine.Live<Renderer>())
+                foreach (Renderer r in renderers)
                 {
                     if (r.enabled && (cam.cullingMask & (1 << r.gameObject.layer)) != 0)
                     {
