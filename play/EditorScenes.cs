@@ -60,7 +60,7 @@ public static class EditorScenes
         });
 
         // LevelEditor.LoadLevel puts the saved objects into it.
-        Scenes.Add("custom-level", () => Levels.Make<Level>("CustomLevel", Music.TrackName.Bicyclism));
+        Scenes.Add("custom-level", () => Levels.Make<Level>("CustomLevel", Music.TrackName.RageKage));
     }
 }
 

@@ -18,7 +18,7 @@ public static class MatchEndScenes
 
     static void Podium(string name)
     {
-        LevelMatchEnd level = Levels.Make<LevelMatchEnd>(name, Music.TrackName.Bicyclism);
+        LevelMatchEnd level = Levels.Make<LevelMatchEnd>(name, Music.TrackName.RageKage);
         level.SpawnImmediately = true;
         level.PlacementSpawns = new SpawnPoint[4];
         level.ScoreText = new Text[4];

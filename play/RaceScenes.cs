@@ -27,7 +27,7 @@ public static class RaceScenes
 
         Scenes.Add("remix-race", () =>
         {
-            Level level = Levels.Make<Level>("RemixRace", Music.TrackName.Bicyclism);
+            Level level = Levels.Make<Level>("RemixRace", Music.TrackName.RageKage);
             Levels.Coins(level, new Vector3(0, 1, 25));
             Levels.Goal(level, new Vector3(0, 2, 80));
         });

@@ -162,7 +162,7 @@ public class BikeController : MonoBehaviour
         pedalColor = leftPedalMeshRenderer.material.color;
 
         // The pedalling hint floats above the frame; PeddleAnimation moves it along.
-        if (Singleton<Players>.Instance != null && Singleton<Players>.Instance.TutorialPedalPrefab != null)
+        if (Singleton<Players>.Instance.TutorialPedalPrefab != null)
         {
             peddleTutorial = Instantiate(Singleton<Players>.Instance.TutorialPedalPrefab);
             peddleTutorialHeightOffset = 2.0f;

@@ -23,7 +23,7 @@ public class LevelTimed : Level
     {
         base.LevelUpdate();
 
-        if (timeUp || Singleton<Game>.Instance == null || !Singleton<Game>.Instance.RoundStarted)
+        if (timeUp || !Singleton<Game>.Instance.RoundStarted)
         {
             return;
         }

@@ -8,11 +8,6 @@ public class ListSelector : MonoBehaviour
 {
     protected virtual void Update()
     {
-        if (Game.Instance == null || Players.Instance == null)
-        {
-            return;
-        }
-
         for (int i = 0; i < Players.Instance.PlayerList.Length; i++)
         {
             Rewired.Player input = Players.Instance.PlayerList[i].PlayerInput;

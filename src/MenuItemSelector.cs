@@ -152,7 +152,7 @@ public class MenuItemSelector : ListSelector
 			// The farewell text swaps in just before the quit, at 0.9 seconds.
 			if (quitTimer > 0.9f)
 			{
-				UIManager.Instance.QuitFade.GetComponentInChildren<UnityEngine.UI.Text>(true).text = currentQuitMessage;
+				UIManager.Instance.QuitFade.GetComponentInChildren<UnityEngine.UI.Text>().text = currentQuitMessage;
 			}
 
 			if (quitTimer > 1)

@@ -35,8 +35,6 @@ namespace UnityEngine
 
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
-        public static bool isPlaying { get { return true; } }
-
         /// <summary>Stand-in only: set by Quit, so the host's loop ends.</summary>
         public static bool QuitRequested { get; set; }
 
@@ -63,7 +61,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Application.Log(LogType.Log, message?.ToString(), ""); }
-        public static void LogWarning(object message) { Application.Log(LogType.Warning, message?.ToString(), ""); }
         public static void LogError(object message) { Application.Log(LogType.Error, message?.ToString(), ""); }
         public static void LogException(Exception e) { Application.Log(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace); }
     }
@@ -104,10 +101,8 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Values[key] = value; }
         public static void SetFloat(string key, float value) { Values[key] = value; }
-        public static void SetString(string key, string value) { Values[key] = value; }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteAll() { Values.Clear(); }
 

@@ -26,8 +26,6 @@ namespace UnityEngine
         /// <summary>Stand-in only: every clip given to PlayOneShot, in order.</summary>
         [NonSerialized] public List<AudioClip> OneShots = new List<AudioClip>();
 
-        public bool isPlaying { get { return playing; } }
-
         public float time
         {
             get { return timeField; }

@@ -104,7 +104,6 @@ namespace UnityEngine
             Physics.Reset();
             Shader.Reset();
             PlayerPrefs.Reset();
-            UnityEngine.Analytics.Analytics.Events.Clear();
             AudioListener.volume = 1;
             Screen.SetResolution(1366, 768, false);
             Application.QuitRequested = false;
@@ -343,7 +342,6 @@ namespace UnityEngine
             GameObject copy = source.transform is RectTransform ? new GameObject(source.name, typeof(RectTransform)) : new GameObject(source.name);
             copy.activeField = source.activeField;
             copy.layer = source.layer;
-            copy.tag = source.tag;
             map[source] = copy;
             map[source.transform] = copy.transform;
             if (parent != null)

@@ -48,7 +48,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return now.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return now.Contains(key) && !before.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !now.Contains(key) && before.Contains(key); }
         public static bool anyKeyDown { get { return !now.IsSubsetOf(before); } }
     }
 

@@ -252,9 +252,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { values[name] = value; }
         public float GetFloat(string name) { return Get<float>(name); }
         public void SetVector(string name, Vector4 value) { values[name] = value; }
-        public Vector4 GetVector(string name) { return Get<Vector4>(name); }
         public void SetTexture(string name, Texture value) { values[name] = value; }
-        public Texture GetTexture(string name) { return Get<Texture>(name); }
         public void SetTextureOffset(string name, Vector2 value) { values[name + "_ST"] = value; }
         public Vector2 GetTextureOffset(string name) { return Get<Vector2>(name + "_ST"); }
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }

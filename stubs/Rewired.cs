@@ -96,7 +96,6 @@ namespace Rewired
 
         readonly int id;
         readonly Dictionary<string, bool> padButtons = new Dictionary<string, bool>();
-        readonly Dictionary<string, float> padAxes = new Dictionary<string, float>();
         Dictionary<string, float> now = new Dictionary<string, float>();
         Dictionary<string, float> before = new Dictionary<string, float>();
         bool anyPadDown;
@@ -115,12 +114,6 @@ namespace Rewired
             padButtons[action] = held;
         }
 
-        /// <summary>Stand-in only: sets an axis on this player's pad.</summary>
-        public void SetAxis(string action, float value)
-        {
-            padAxes[action] = value;
-        }
-
         internal void BeginFrame()
         {
             before = now;
@@ -133,10 +126,6 @@ namespace Rewired
                     now[b.Key] = 1;
                     padNow.Add(b.Key);
                 }
-            }
-            foreach (KeyValuePair<string, float> a in padAxes)
-            {
-                now[a.Key] = Value(a.Key) + a.Value;
             }
             if (id == 0)
             {
@@ -183,17 +172,12 @@ namespace Rewired
 
         public sealed class MapHelper
         {
-            /// <summary>Stand-in only: the enabled state last set per controller type ("" for all) and category.</summary>
-            public readonly Dictionary<string, bool> Enabled = new Dictionary<string, bool>();
-
             public void SetMapsEnabled(bool state, string categoryName)
             {
-                Enabled[categoryName] = state;
             }
 
             public void SetMapsEnabled(bool state, ControllerType controllerType, string categoryName)
             {
-                Enabled[controllerType + "/" + categoryName] = state;
             }
         }
     }

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; }
     }
 }
 
@@ -109,11 +108,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(loaded[index]);
         }
 
-        public static Scene GetActiveScene()
-        {
-            return new Scene(active);
-        }
-
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded)
@@ -184,7 +178,6 @@ namespace UnityEngine.SceneManagement
                     }
                     Build(r.name, build, r.mode == LoadSceneMode.Single);
                 }
-                r.operation.isDone = true;
             }
         }
 

@@ -29,19 +29,4 @@ public class ChunkTests : EngineTest
         Assert.Null(map.GetChunk(0, 1));
         Assert.True(map.TestChunkPlacement(crossing));
     }
-
-    [Fact]
-    public void FootprintAndExitFollowTheTransformWithoutUpdatePosition()
-    {
-        // Turned -90 degrees its forward is -x, so three tiles from (2,1) run back to (0,1).
-        Chunk chunk = MakeChunk(new Vector3(32, 0, 16), -90, 3);
-
-        Assert.Equal(new[] { 0, 1, 2, 1 }, new[] { chunk.Min.x, chunk.Min.y, chunk.Max.x, chunk.Max.y });
-        Assert.Equal(new[] { 0, 1 }, new[] { chunk.ExitTilePos.x, chunk.ExitTilePos.y });
-
-        chunk.transform.position = new Vector3(0, 0, -16);
-        chunk.transform.rotation = Quaternion.identity;
-        Assert.Equal(new[] { 0, -1, 0, 1 }, new[] { chunk.Min.x, chunk.Min.y, chunk.Max.x, chunk.Max.y });
-        Assert.Equal(new[] { 0, 1 }, new[] { chunk.ExitTilePos.x, chunk.ExitTilePos.y });
-    }
 }

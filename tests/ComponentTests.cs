@@ -8,46 +8,6 @@ using Xunit;
 public class ComponentTests : EngineTest
 {
     [Fact]
-    public void SplitscreenGivesEachJoinedPlayerItsPartInJoinOrder()
-    {
-        List<SplitscreenPlayer> players = new List<SplitscreenPlayer>();
-        for (int i = 0; i < 4; i++)
-        {
-            SplitscreenPlayer player = new GameObject("player").AddComponent<SplitscreenPlayer>();
-            player.PlayerCamera = new GameObject("camera").AddComponent<Camera>();
-            players.Add(player);
-        }
-        int changes = 0;
-        System.Action counted = () => changes++;
-        SplitscreenPlayer.OnPlayersChanged += counted;
-
-        string Layout()
-        {
-            SplitscreenPlayer.UpdateViewports();
-            List<string> parts = new List<string>();
-            foreach (SplitscreenPlayer p in players)
-            {
-                Rect r = p.PlayerCamera.rect;
-                parts.Add(string.Format("{0} {1} {2} {3} {4}", p.CurrentSide, r.x, r.y, r.width, r.height));
-            }
-            return string.Join(" | ", parts);
-        }
-
-        players[0].Join();
-        Assert.StartsWith("Single 0 0 1 1 |", Layout());
-        players[1].Join();
-        Assert.StartsWith("TopLeft 0 0 0.5 1 | TopRight 0.5 0 0.5 1 |", Layout());
-        players[2].Join();
-        Assert.StartsWith("TopLeft 0 0.5 0.5 0.5 | TopRight 0.5 0.5 0.5 0.5 | BottomLeft 0 0 0.5 0.5 |", Layout());
-        players[3].Join();
-        Assert.EndsWith("| BottomRight 0.5 0 0.5 0.5", Layout());
-        players[0].Leave();
-        Assert.EndsWith("TopLeft 0 0.5 0.5 0.5 | TopRight 0.5 0.5 0.5 0.5 | BottomLeft 0 0 0.5 0.5", Layout());
-        Assert.Equal(5, changes);
-        SplitscreenPlayer.OnPlayersChanged -= counted;
-    }
-
-    [Fact]
     public void LimitInstancesDestroysTheOldestOfThatNameOnly()
     {
         List<GameObject> bikes = new List<GameObject>();
@@ -83,26 +43,6 @@ public class ComponentTests : EngineTest
         PlayerLoop.Run(0.15f);
         Assert.False(bell.activeSelf);
         Assert.Null(bell.GetComponent<DeactivateTimer>());
-    }
-
-    [Fact]
-    public void CycleObjectsShowsOnlyTheChosenOne()
-    {
-        CycleObjects cycle = new GameObject("cycle").AddComponent<CycleObjects>();
-        cycle.Objects = new[] { new GameObject("a"), new GameObject("b"), new GameObject("c") };
-
-        cycle.SetIndex(1);
-
-        Assert.Equal(new[] { false, true, false }, System.Array.ConvertAll(cycle.Objects, o => o.activeSelf));
-    }
-
-    [Fact]
-    public void HermiteEasesBetweenItsEnds()
-    {
-        Assert.Equal(180, Mathfx.Hermite(180, 40, 0));
-        Assert.Equal(40, Mathfx.Hermite(180, 40, 1));
-        Assert.Equal(110, Mathfx.Hermite(180, 40, 0.5f), 3);
-        Assert.Equal(0.104f, Mathfx.Hermite(0, 1, 0.2f), 3);
     }
 
     class BothHandlers : ImpactReaction

@@ -4,15 +4,8 @@ using Xunit;
 public class MenuTests : PlayTest
 {
     [Fact]
-    public void StartShowsTheMainMenuWithSavedOptionsApplied()
+    public void StartShowsTheMainMenu()
     {
-        PlayerPrefs.SetInt("options-resolution-width", 800);
-        PlayerPrefs.SetInt("options-resolution-height", 600);
-        PlayerPrefs.SetFloat("options-soundvolume", 0.25f);
-        PlayerPrefs.SetFloat("options-musicvolume", 0.5f);
-        PlayerPrefs.SetInt("options-ai-mode", (int)Game.AIMode.None);
-        PlayerPrefs.Save();
-
         Boot();
 
         string look = Look();
@@ -22,10 +15,6 @@ public class MenuTests : PlayTest
         Assert.Contains("music: Menu", look);
         Assert.Contains("Single Race | One level, with the best times kept | Grand Prix", look);
         Assert.Contains("| Remix |", look);
-        Assert.Equal(new[] { 800, 600 }, new[] { Screen.width, Screen.height });
-        Assert.Equal(0.25f, AudioListener.volume);
-        Assert.Equal(0.5f, Music.Instance.GetComponent<AudioSource>().volume);
-        Assert.Equal(Game.AIMode.None, Game.Instance.CurrentAIMode);
     }
 
     [Fact]

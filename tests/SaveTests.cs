@@ -7,8 +7,6 @@ using Xunit;
 
 public class SaveTests : PlayTest
 {
-    const string Records = "bicyclism.playerrecords";
-
     /// <summary>Quits, then starts the program again on the same saved data.</summary>
     static void Restart()
     {
@@ -103,7 +101,8 @@ public class SaveTests : PlayTest
         group.SetMetadata("best-time", 9.5f);
         records.Save();
         Directory.CreateDirectory(Application.streamingAssetsPath);
-        File.Copy(Path.Combine(DataPath, Records), Path.Combine(Application.streamingAssetsPath, Records));
+        string saved = Directory.GetFiles(DataPath, "*.playerrecords").Single();
+        File.Copy(saved, Path.Combine(Application.streamingAssetsPath, Path.GetFileName(saved)));
         group.SetMetadata("best-time", 4.25f);
         group.SetMetadata("coin-1", 1);
         records.Save();
