@@ -720,6 +720,7 @@ public class Game : Singleton<Game>
             int randIndex = Random.Range(0, Singleton<LevelController>.Instance.Worlds[3].LevelNames.Count);
             string levelName = Singleton<LevelController>.Instance.Worlds[3].LevelNames[randIndex];
             LevelQueue.Add(levelName);
+            currentLevelIndex = LevelQueue.Count - 1;
             StartLevel(levelName);
         }
     }

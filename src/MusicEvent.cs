@@ -53,14 +53,14 @@ public class MusicEvent : MonoBehaviour
 		if (Music.Instance == null || !Game.Instance.RoundStarted)
 			return;
 
-		if (Music.Instance.PlaybackTime >= StartTime - WarningTime && !warned)
+		if (Music.Instance.PlaybackTime >= StartTime - WarningTime && Music.Instance.PlaybackTime <= EndTime && !warned)
 		{
 			// Requires WarningPrefab to be set despite its optional description.
 			warningObj = Instantiate(WarningPrefab);
 			warned = true;
 		}
 
-		if (Music.Instance.PlaybackTime >= StartTime && !triggered)
+		if (Music.Instance.PlaybackTime >= StartTime && Music.Instance.PlaybackTime <= EndTime && !triggered)
 		{
 			triggered = true;
 

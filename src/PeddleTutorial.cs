@@ -56,6 +56,13 @@ public class PeddleTutorial : MonoBehaviour
             return;
         }
 
+        // The pad hints may still be up from a flip made before IsKeyboard was set.
+        if (IsKeyboard)
+        {
+            LeftHint.SetActive(false);
+            RightHint.SetActive(false);
+        }
+
         timer += Time.deltaTime;
 
         // Flips once per 1 / PeddleSpeed seconds; a PeddleSpeed of 2 flips every 0.5 s.

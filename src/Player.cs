@@ -187,6 +187,7 @@ public class Player : MonoBehaviour, IPlayerRecorder {
     }
 
     private void Quit() {
+        Game.Instance.RoundStarted = false;
         Players.Instance.ResetAllPlayers();
         Players.Instance.RemoveAllPlayers();
         if (Game.Instance.GameMode == Game.GameModeType.GrandPrix) {
