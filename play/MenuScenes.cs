@@ -58,15 +58,18 @@ public static class MenuScenes
         Scenes.Add("options", () =>
         {
             MenuItemSelector menu = Menu("Options", Music.TrackName.Menu, "main-menu");
-            Item<MenuItemBase>(menu, "Sound", "Sound volume");
-            Item<MenuItemBase>(menu, "Music", "Music volume");
-            Item<MenuItemBase>(menu, "AIMode", "AI riders");
+            OptionItem(menu, MenuItemOption.ActionType.SoundVolume, "Sound volume");
+            OptionItem(menu, MenuItemOption.ActionType.MusicVolume, "Music volume");
+            OptionItem(menu, MenuItemOption.ActionType.AIMode, "AI riders");
+            OptionItem(menu, MenuItemOption.ActionType.Clear, "Clear saved data");
+            OptionItem(menu, MenuItemOption.ActionType.Credits, "Credits");
         });
 
         Scenes.Add("credits", () =>
         {
             MenuItemSelector menu = Menu("Credits", Music.TrackName.Menu, "main-menu");
-            Item<MenuItemBase>(menu, "Thanks", "Thanks for playing");
+            // Does nothing on Return but show the menu again.
+            Item<MenuItemOption>(menu, "Thanks", "Thanks for playing");
         });
     }
 
@@ -106,5 +109,12 @@ public static class MenuScenes
         item.Action = action;
         item.Title = item.transform.Find("Title") as RectTransform;
         item.Description = Label("Description", item.transform, description).rectTransform;
+    }
+
+    static void OptionItem(MenuItemSelector menu, MenuItemOption.ActionType action, string title)
+    {
+        MenuItemOption item = Item<MenuItemOption>(menu, action.ToString(), title);
+        item.Action = action;
+        item.Value = Label("Value", item.transform, "");
     }
 }

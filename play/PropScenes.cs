@@ -4,7 +4,7 @@ using static Parts;
 
 /// <summary>
 /// The scenes for the mushroom and water levels and the props: "mushrooms" (Meadow) with its
-/// mushrooms, beat-pulsing flowers and LSD music event, and "water" (Coast) with the sea, its
+/// mushrooms, beat-pulsing flowers, LSD music event and gravity field, and "water" (Coast) with the sea, its
 /// animals on their waypoints and the sea props.
 /// </summary>
 public static class PropScenes
@@ -58,6 +58,10 @@ public static class PropScenes
 
         Block("Windmill", root, new Vector3(15, 3, 50), new Vector3(6, 0.5f, 0.5f)).AddComponent<Rotate>().Axis = Vector3.forward;
         Block("FloatingRock", root, new Vector3(-15, 6, 60), Vector3.one * 2).AddComponent<NoGravitySpin>().Speed = 100;
+        SphereCollider field = Add<SphereCollider>("GravityField", root, new Vector3(-15, 6, 60));
+        field.isTrigger = true;
+        field.radius = 12;
+        field.gameObject.AddComponent<GravitySource>();
         GameObject rollie = Block("Rollie", root, new Vector3(5, 0.5f, 30), Vector3.one * 0.8f);
         rollie.AddComponent<Rigidbody>();
         rollie.AddComponent<AudioSource>();

@@ -188,6 +188,9 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
 
+        /// <summary>Its strength only: nothing falls.</summary>
+        public static Vector3 gravity { get; } = new Vector3(0, -9.81f, 0);
+
         static HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 
         public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)

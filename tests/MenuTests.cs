@@ -40,9 +40,8 @@ public class MenuTests : PlayTest
         Do("Escape", "wait 0.2");
         Assert.Contains("main-menu", Look());
 
-        Game.Instance.StartCredits();
-        Do("wait 0.2");
-        Assert.Contains("Thanks for playing", Look());
+        Do("Tab", "wait 0.2", "UpArrow", "Return", "wait 0.2", "Return");
+        Assert.Contains("selected: Thanks", Look());
         Do("Escape", "wait 0.2");
         Assert.Contains("selected: SingleRace", Look());
     }

@@ -160,16 +160,26 @@ public class PropTests : LevelPlayTest
     }
 
     [Fact]
-    public void ABikePartScoresItsOwnerAndAGravityItemSetsTheBikesUp()
+    public void ABikePartScoresItsOwnerAndAGravityFieldTurnsTheBikesUpAndPullsItWhileInside()
     {
         Boot("mushrooms");
         Do("Space", "RightArrow", "Return", "Return", "pad 1 Menu Enter", "wait 0.1", "pad 1 Menu Enter", "Return");
         Do("touch 1 Bumper");
         Assert.Equal(new[] { 1, 0 }, new[] { Rider(0).Coins, Rider(1).Coins });
 
-        Rider(0).Bike.Frame.GetComponent<GravityItem>().Up = Vector3.right;
+        // As the console's touch does, but staying inside the field for a while.
+        Rigidbody frame = Rider(0).Bike.Frame.GetComponent<Rigidbody>();
+        Collider field = Part("GravityField").GetComponent<Collider>();
+        Vector3 away = (frame.position - field.transform.position).normalized;
+        Vector3 before = frame.velocity;
+        Physics.ReportContact(frame.GetComponent<Collider>(), field);
         Do("wait 0.1");
-        Assert.Equal(Vector3.right, Rider(0).Bike.CurrentUp);
+        Assert.Equal(away, Rider(0).Bike.CurrentUp);
+        Physics.ReportSeparation(frame.GetComponent<Collider>(), field);
+        Do("wait 0.1");
+        Assert.Equal(Vector3.up, Rider(0).Bike.CurrentUp);
+        // About a tenth of a second of the engine's gravity, toward the centre.
+        Assert.InRange(Vector3.Dot(frame.velocity - before, away), -1.2f, -0.7f);
     }
 
     [Fact]

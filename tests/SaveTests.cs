@@ -39,10 +39,8 @@ public class SaveTests : PlayTest
     {
         Boot();
         Screen.SetResolution(800, 600, false);
-        AudioListener.volume = 0.25f;
-        Music.Instance.GetComponent<AudioSource>().volume = 0.5f;
-        Game.Instance.CurrentAIMode = Game.AIMode.None;
-        Save.SaveOptions(); // as an options screen would; none in src/ calls it
+        // Sound wraps from full to 0% and steps to 10%, music wraps to 0%, AI riders go from ghosts to AI to none.
+        Do("Tab", "wait 0.3", "Return", "Return", "DownArrow", "Return", "DownArrow", "Return", "Return", "Escape", "wait 0.3");
         Do("Return", "wait 0.3");
         StartRide();
         Do("touch 0 Coin");
@@ -51,14 +49,12 @@ public class SaveTests : PlayTest
 
         Restart();
         Assert.Equal(new[] { 800, 600 }, new[] { Screen.width, Screen.height });
-        Assert.Equal(0.25f, AudioListener.volume);
-        Assert.Equal(0.5f, Music.Instance.GetComponent<AudioSource>().volume);
-        Assert.Equal(Game.AIMode.None, Game.Instance.CurrentAIMode);
         Assert.Equal(new[] { 0, 1 }, new[] { Save.GetLastSelectedWorld(), Save.GetLastSelectedLevel() });
-        Do("Return", "wait 0.3");
+        Do("Tab", "wait 0.3");
+        Assert.Contains("Sound volume | 10% | Music volume | 0% | AI riders | None", Look());
+        Do("UpArrow", "UpArrow", "Return", "Escape", "wait 0.3", "Return", "wait 0.3");
         Assert.Contains("race-1 | 0.6 | 1 / 3", Look());
 
-        Save.Clear();
         Restart();
         Assert.Equal(Game.AIMode.Ghosts, Game.Instance.CurrentAIMode);
         Assert.Equal(1366, Screen.width);
