@@ -37,28 +37,63 @@ public static class Host
         {
             return "";
         }
+        Func<string> command;
+        try
+        {
+            command = Read(words);
+        }
+        catch (FormatException)
+        {
+            return "usage: " + Usages[words[0]];
+        }
+        return command();
+    }
+
+    static readonly Dictionary<string, string> Usages = new Dictionary<string, string>
+    {
+        { "wait", "wait SECONDS" },
+        { "touch", "touch N NAME, touch NAME NAME" },
+    };
+
+    /// <summary>Reads a command from its words; a FormatException where they do not fit its usage.</summary>
+    static Func<string> Read(string[] words)
+    {
         string rest = string.Join(" ", words.Skip(1));
         switch (words[0])
         {
             case "look":
-                return Look();
+                return Look;
             case "wait":
-                Wait(float.Parse(rest, CultureInfo.InvariantCulture));
-                return "";
+                float seconds = float.Parse(rest, CultureInfo.InvariantCulture);
+                return () =>
+                {
+                    Wait(seconds);
+                    return "";
+                };
             case "pad":
-                return Pad(words, 1, true, true);
+                return () => Pad(words, 1, true, true);
             case "touch":
-                return Touch(int.Parse(words[1]), string.Join(" ", words.Skip(2)));
+                if (words.Length < 3)
+                {
+                    throw new FormatException();
+                }
+                string name = string.Join(" ", words.Skip(2));
+                int player;
+                if (int.TryParse(words[1], out player))
+                {
+                    return () => Touch(player, name);
+                }
+                return () => Touch(words[1], name);
             case "hold":
             case "release":
                 bool held = words[0] == "hold";
                 if (words.Length > 1 && words[1] == "pad")
                 {
-                    return Pad(words, 2, held, false);
+                    return () => Pad(words, 2, held, false);
                 }
-                return Key(rest, held, false);
+                return () => Key(rest, held, false);
             default:
-                return Key(words[0], true, true);
+                return () => Key(words[0], true, true);
         }
     }
 
@@ -100,25 +135,41 @@ public static class Host
     /// <summary>The physics engine's part: player N's bike frame touches the nearest object so named.</summary>
     static string Touch(int player, string name)
     {
-        Player rider = Players.Instance != null && player < Players.Instance.PlayerList.Length ? Players.Instance.PlayerList[player] : null;
+        Player rider = Players.Instance != null ? Players.Instance.PlayerList.ElementAtOrDefault(player) : null;
         if (rider == null || rider.Bike == null)
         {
             return "player " + player + " has no bike";
         }
-        Collider frame = rider.Bike.Frame.GetComponent<Collider>();
-        Collider target = UnityEngine.Object.FindObjectsOfType<Collider>()
-            .Where(c => (c.name == name || c.name == name + "(Clone)") && c.enabled && Player.GetFrom(c.transform) != rider)
-            .OrderBy(c => Vector3.Distance(c.transform.position, frame.transform.position))
+        return Touch(new[] { rider.Bike.Frame.GetComponent<Collider>() }, Named(name).Where(c => Player.GetFrom(c.transform) != rider), name);
+    }
+
+    /// <summary>The physics engine's part: of the objects so named, the two nearest each other touch.</summary>
+    static string Touch(string first, string second)
+    {
+        Collider[] these = Named(first);
+        return Touch(these, Named(second), these.Length > 0 ? second : first);
+    }
+
+    static Collider[] Named(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => (c.name == name || c.name == name + "(Clone)") && c.enabled).ToArray();
+    }
+
+    /// <summary>The nearest pair of these and those touch for one frame, then part for one.</summary>
+    static string Touch(IEnumerable<Collider> these, IEnumerable<Collider> those, string missing)
+    {
+        var pair = these.SelectMany(a => those.Where(b => b != a), (a, b) => new { a, b })
+            .OrderBy(p => Vector3.Distance(p.a.transform.position, p.b.transform.position))
             .FirstOrDefault();
-        if (target == null)
+        if (pair == null)
         {
-            return "nothing named " + name;
+            return "nothing named " + missing;
         }
-        Physics.ReportContact(frame, target);
+        Physics.ReportContact(pair.a, pair.b);
         Frames(1);
-        if (frame != null && target != null)
+        if (pair.a != null && pair.b != null)
         {
-            Physics.ReportSeparation(frame, target);
+            Physics.ReportSeparation(pair.a, pair.b);
         }
         Frames(1);
         return "";
@@ -172,11 +223,19 @@ public static class Host
             foreach (Player p in Players.Instance.ActivePlayerList)
             {
                 string bike = p.Bike != null ? p.Bike.Name : p.BikeSelector != null ? "choosing" : "none";
-                lines.Add(string.Format("player {0} {1}: {2}, {3}, score {4}, coins {5}, bike {6}", p.PlayerID, p.Name,
-                    p.Ready ? "ready" : "not ready", p.Alive ? "alive" : "not alive", p.Score, p.Coins, bike));
+                lines.Add(string.Format("player {0} {1}: {2}, {3}, score {4}, coins {5}, bike {6}{7}", p.PlayerID, p.Name,
+                    p.Ready ? "ready" : "not ready", p.Alive ? "alive" : "not alive", p.Score, p.Coins, bike, p.Bike != null ? Riding(p.Bike) : ""));
             }
         }
         return string.Join(Environment.NewLine, lines);
+    }
+
+    /// <summary>What a bike holds of its riding: pedal force, lean and pitch input, reverse, its up, the back tire's speed.</summary>
+    static string Riding(BikeController bike)
+    {
+        return string.Format(", pedal {0:0.##;-0.##;0}, lean {1:0.##;-0.##;0}, pitch {2:0.##;-0.##;0}{3}{4}, back tire {5:0.#}",
+            bike.CurrentPeddleForce, bike.LeanAxis, bike.PitchAxis, bike.Reverse ? ", reverse" : "",
+            bike.CurrentUp != Vector3.up ? ", up " + bike.CurrentUp : "", bike.BackTires[0].GetComponent<Rigidbody>().velocity.magnitude);
     }
 
     static string CameraName(Camera c)

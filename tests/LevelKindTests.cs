@@ -243,8 +243,7 @@ public class LevelKindTests : PlayTest
         Collider ball = Named("SoccerBall");
         Assert.Equal(new Vector3(1, 0, 8), ball.GetComponent<Rigidbody>().velocity);
 
-        Physics.ReportContact(ball, Named("SoccerGoal1"));
-        Do("wait 1");
+        Do("touch SoccerBall SoccerGoal1", "wait 1");
         Assert.Equal("Bicycle!", Result(0));
         Assert.Equal("Not a Bicycle!", Result(1));
     }
@@ -259,8 +258,7 @@ public class LevelKindTests : PlayTest
         Assert.Equal(new[] { layer, layer + 1 }, MarkerLayers(0));
         Assert.Equal(new[] { layer + 2 }, MarkerLayers(1));
 
-        Physics.ReportContact(Named("SoccerBall"), Named("SoccerGoal0"));
-        Do("wait 1");
+        Do("touch SoccerBall SoccerGoal0", "wait 1");
         Assert.Equal(new[] { "Not a Bicycle!", "Not a Bicycle!", "Bicycle!" }, new[] { Result(0), Result(1), Result(2) });
     }
 
@@ -296,11 +294,8 @@ public class LevelKindTests : PlayTest
         Assert.False(Rider(1).Alive);
         Assert.Equal(1, Rider(0).Coins);
 
-        // The physics engine's part: the other paper flies into a house.
-        PaperBoyHouse house = Object.FindObjectsOfType<PaperBoyHouse>()[0];
-        Collider paper = Papers().First(p => p.AirCollider.enabled).AirCollider;
-        Physics.ReportContact(paper, house.GetComponent<Collider>());
-        Assert.NotNull(house.GetComponent<Rigidbody>());
+        Do("touch Newspaper House");
+        PaperBoyHouse house = Object.FindObjectsOfType<PaperBoyHouse>().Single(h => h.GetComponent<Rigidbody>() != null);
         Do("wait 1.5");
         Assert.InRange(house.transform.localScale.x, 0.4f, 0.6f);
         Do("wait 1.6");

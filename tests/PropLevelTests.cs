@@ -221,7 +221,7 @@ public class PropLevelTests : LevelPlayTest
         int hits = 0;
         Action hit = () => hits++;
         PenguinAI.PlayerHit += hit;
-        Physics.ReportContact(Rider(0).Bike.BackTires[0].GetComponent<Collider>(), penguin.GetComponent<Collider>());
+        Do("touch BackTire Penguin");
         PenguinAI.PlayerHit -= hit;
         Assert.Equal(1, hits);
     }

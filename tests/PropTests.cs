@@ -187,8 +187,7 @@ public class PropTests : LevelPlayTest
     public void ATireHitShakesTheScreenForItsDuration()
     {
         Ride("mushrooms");
-        Physics.ReportContact(Rider(0).Bike.BackTires[0].GetComponent<Collider>(), Part("Ground").GetComponent<Collider>());
-        Do("wait 0.05");
+        Do("touch BackTire Ground");
         Assert.NotNull(Rider(0).Camera.GetComponent<ScreenShake>());
         Do("wait 0.1");
         Assert.Null(Rider(0).Camera.GetComponent<ScreenShake>());

@@ -133,11 +133,11 @@ public class RaceTests : PlayTest
         Assert.True(bike.BackTires[0].GetComponent<Rigidbody>().velocity.z > 0);
 
         Do("hold RightArrow", "hold UpArrow", "wait 0.05");
-        Assert.Equal(new[] { 1f, -1f }, new[] { bike.LeanAxis, bike.PitchAxis });
+        Assert.Contains("lean 1, pitch -1", Look());
         Assert.True(bike.Front.GetComponent<Rigidbody>().velocity.y < 0);
         Assert.NotEqual(Vector3.zero, bike.Frame.GetComponent<Rigidbody>().angularVelocity);
         Do("release RightArrow", "release UpArrow", "hold S", "wait 1");
-        Assert.True(bike.Reverse && bike.CurrentPeddleForce < 0);
+        Assert.Matches("pedal -[0-9.]+, lean 0, pitch 0, reverse", Look());
         Do("release S");
 
         Do("B");
