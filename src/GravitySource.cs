@@ -42,6 +42,8 @@ public class GravitySource : MonoBehaviour
 
     void FixedUpdate()
     {
+        // A body destroyed inside the field never reports leaving it.
+        items.RemoveAll(item => item == null);
         foreach (GravityItem item in items)
         {
             Vector3 away = item.transform.position - transform.position;

@@ -71,7 +71,7 @@ public class GrandPrixTests : PlayTest
     }
 
     [Fact]
-    public void ATieAtTheTopAddsARemixLevel()
+    public void ATieAtTheTopAddsOneRemixLevelAndThenScoresTheMatch()
     {
         Boot();
         Game.Instance.LevelQueue.Add("race-2");
@@ -84,5 +84,11 @@ public class GrandPrixTests : PlayTest
         Assert.Contains(Game.Instance.LevelQueue[1], MainScene.Worlds[3].Skip(2));
         Assert.Contains("scenes: main, DontDestroyOnLoad, prefab-store, " + Game.Instance.LevelQueue[1], Look());
         Assert.Null(Game.Instance.WinningPlayer);
+
+        Preview(Game.Instance.LevelQueue[1]);
+        Game.Instance.GoalReached(Rider(0));
+        Do("wait 6.5");
+        Assert.Same(Rider(0), Game.Instance.WinningPlayer);
+        Assert.Contains("remix-end", Look());
     }
 }

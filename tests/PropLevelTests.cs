@@ -87,7 +87,7 @@ public class PropLevelTests : LevelPlayTest
     }
 
     [Fact]
-    public void TheLsdEventWarnsThenDrugsEveryRiderAndReleasesTheSkyForItsWindow()
+    public void TheLsdEventWarnsThenDrugsEveryRiderAndReleasesTheSkyForItsWindowOnly()
     {
         Ride("mushrooms");
         AudioSource music = Music.Instance.GetComponent<AudioSource>();
@@ -109,6 +109,8 @@ public class PropLevelTests : LevelPlayTest
         music.time = 36;
         Do("wait 0.1");
         Assert.DoesNotContain(sky, t => t.gameObject.activeSelf);
+        Do("wait 15");
+        Assert.Null(Rider(0).GetComponentInChildren<DrugEffect>());
     }
 
     [Fact]

@@ -176,7 +176,7 @@ public class RaceTests : PlayTest
     }
 
     [Fact]
-    public void PauseStopsTimeAndHoldingQuitLeavesTheRace()
+    public void PauseStopsTimeAndHoldingQuitLeavesTheRaceAndEndsItsRound()
     {
         JoinRace();
         Do("Return", "Return");
@@ -193,6 +193,21 @@ public class RaceTests : PlayTest
         Do("wait 0.3", "release Q", "wait 0.3");
         Assert.Contains("selected: world 1, level 1", Look());
         Assert.False(Game.Instance.IsPaused);
+
+        // A timed level previewed from here runs no round (coins, 20 s at time scale 0.5).
+        Do("DownArrow", "wait 0.3", "DownArrow", "wait 41");
+        Assert.Contains("selected: world 3, level 1", Look());
+        Assert.Contains("game: Menu, SingleRace, time scale 0.5", Look());
+    }
+
+    [Fact]
+    public void EachRiderSeesThePedalHintsOfItsOwnControls()
+    {
+        JoinRace();
+        Do("pad 1 Menu Enter", "wait 0.1", "Return", "pad 1 Menu Enter", "Return", "wait 1");
+        string[] texts = Look().Split('\n').Single(l => l.StartsWith("texts: ")).Substring(7).Trim().Split(" | ");
+        Assert.Equal(1, texts.Count(t => t == "A" || t == "D"));
+        Assert.Equal(1, texts.Count(t => t == "LB" || t == "RB"));
     }
 
     [Fact]
