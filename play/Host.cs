@@ -37,63 +37,43 @@ public static class Host
         {
             return "";
         }
-        Func<string> command;
-        try
-        {
-            command = Read(words);
-        }
-        catch (FormatException)
-        {
-            return "usage: " + Usages[words[0]];
-        }
-        return command();
-    }
-
-    static readonly Dictionary<string, string> Usages = new Dictionary<string, string>
-    {
-        { "wait", "wait SECONDS" },
-        { "touch", "touch N NAME, touch NAME NAME" },
-    };
-
-    /// <summary>Reads a command from its words; a FormatException where they do not fit its usage.</summary>
-    static Func<string> Read(string[] words)
-    {
         string rest = string.Join(" ", words.Skip(1));
         switch (words[0])
         {
             case "look":
-                return Look;
+                return Look();
             case "wait":
-                float seconds = float.Parse(rest, CultureInfo.InvariantCulture);
-                return () =>
+                float seconds;
+                if (!float.TryParse(rest, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out seconds))
                 {
-                    Wait(seconds);
-                    return "";
-                };
+                    return "usage: wait SECONDS";
+                }
+                Wait(seconds);
+                return "";
             case "pad":
-                return () => Pad(words, 1, true, true);
+                return Pad(words, 1, true, true);
             case "touch":
                 if (words.Length < 3)
                 {
-                    throw new FormatException();
+                    return "usage: touch N NAME, touch NAME NAME";
                 }
                 string name = string.Join(" ", words.Skip(2));
                 int player;
                 if (int.TryParse(words[1], out player))
                 {
-                    return () => Touch(player, name);
+                    return Touch(player, name);
                 }
-                return () => Touch(words[1], name);
+                return Touch(words[1], name);
             case "hold":
             case "release":
                 bool held = words[0] == "hold";
                 if (words.Length > 1 && words[1] == "pad")
                 {
-                    return () => Pad(words, 2, held, false);
+                    return Pad(words, 2, held, false);
                 }
-                return () => Key(rest, held, false);
+                return Key(rest, held, false);
             default:
-                return () => Key(words[0], true, true);
+                return Key(words[0], true, true);
         }
     }
 
