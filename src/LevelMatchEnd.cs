@@ -85,6 +85,7 @@ public class LevelMatchEnd : Level
 
         if (gloatingComplete)
         {
+            Singleton<Game>.Instance.RoundStarted = false;
             Singleton<Players>.Instance.ResetAllPlayers();
             Singleton<Players>.Instance.RemoveAllPlayers();
             Singleton<Game>.Instance.StartMainMenu();

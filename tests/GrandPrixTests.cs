@@ -44,6 +44,7 @@ public class GrandPrixTests : PlayTest
         Do("B", "wait 0.3");
         Assert.Contains("main-menu", Look());
         Assert.True(Players.Instance.NoPlayers);
+        Assert.False(Game.Instance.RoundStarted);
     }
 
     [Fact]
