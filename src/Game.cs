@@ -199,8 +199,7 @@ public class Game : Singleton<Game>
         {
             isPaused = true;
 
-            // The prior scale is restored on unpause, so it may not be 1, for example 0.05 during
-            // the victory slow motion.
+            // The prior scale is restored on unpause.
             lastTimeScale = Time.timeScale;
             Time.timeScale = 0;
 
@@ -490,6 +489,9 @@ public class Game : Singleton<Game>
         }
 
         CurrentState = State.Cutscene;
+        // No one can unpause in a cutscene, so a pause taken in the round's last frame ends here,
+        // before the slow motion sets the time scale.
+        Unpause();
 
         Singleton<Music>.Instance.PlayTrack(VictoryIntro);
         Singleton<Music>.Instance.AddToQueue(VictoryLoop);

@@ -306,7 +306,7 @@ public class LevelEditor : Singleton<LevelEditor>
         ClearLevel();
 
         System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(SaveData));
-        System.IO.StreamReader file = new System.IO.StreamReader(name);
+        using System.IO.StreamReader file = new System.IO.StreamReader(name);
         SaveData saveData = (SaveData)serializer.Deserialize(file);
         file.Close();
 

@@ -14,8 +14,9 @@ public class LevelEditorCamera : MonoBehaviour
     void Start()
     {
         rb = GetComponent<Rigidbody>();
-        // Pitch is kept negated because Update applies it around Vector3.left.
-        rotationX = -transform.localEulerAngles.x;
+        // Pitch is kept negated because Update applies it around Vector3.left, and taken between
+        // -180 and 180 degrees, so an x of 350 (pitched up) becomes 10, not -350.
+        rotationX = -Mathf.DeltaAngle(0, transform.localEulerAngles.x);
         rotationY = transform.localEulerAngles.y;
     }
 

@@ -120,6 +120,7 @@ public class LevelInfinite : Level
                         if (c != null)
                         {
                             tileMap.RemoveChunk(c);
+                            currentChunks.Remove(c);
                             Destroy(c.gameObject);
                         }
                     }

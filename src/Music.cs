@@ -98,8 +98,10 @@ public class Music : Singleton<Music>
 
 	private void Awake()
 	{
-		// Forces the mute flag off at startup, overriding the inspector value.
+		// Outside the editor the mute flag is forced off, whatever the inspector value.
+#if !UNITY_EDITOR
 		MuteMusicInEditor = false;
+#endif
 
 		audioSource = GetComponent<AudioSource>();
 

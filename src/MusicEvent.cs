@@ -55,8 +55,8 @@ public class MusicEvent : MonoBehaviour
 
 		if (Music.Instance.PlaybackTime >= StartTime - WarningTime && Music.Instance.PlaybackTime <= EndTime && !warned)
 		{
-			// Requires WarningPrefab to be set despite its optional description.
-			warningObj = Instantiate(WarningPrefab);
+			if (WarningPrefab != null)
+				warningObj = Instantiate(WarningPrefab);
 			warned = true;
 		}
 

@@ -126,10 +126,9 @@ public class Player : MonoBehaviour, IPlayerRecorder {
             if (!Active) {
                 if (PlayerInput.GetAnyButtonDown() && !PlayerInput.GetButtonDown("Menu Back")) {
                     // With four active players, a joining human first removes every AI player; the
-                    // list shrinks while this loop runs, so the entry after each one removed is
-                    // skipped.
+                    // loop runs from the end, so the list shrinking behind it skips no one.
                     if (Players.Instance.ActivePlayerList.Count == 4) {
-                        for (int i = 0; i < Players.Instance.ActivePlayerList.Count ; i++) {
+                        for (int i = Players.Instance.ActivePlayerList.Count - 1; i >= 0; i--) {
                             if (Players.Instance.ActivePlayerList[i].AIControlled) {
                                 Players.Instance.ActivePlayerList[i].AIControlled = false;
                                 Players.Instance.ActivePlayerList[i].Die();
@@ -303,8 +302,8 @@ public class Player : MonoBehaviour, IPlayerRecorder {
 
             // Before the round starts, Enter only marks this player ready. Once it has started,
             // Enter spawns the bike at once. SpawnImmediately acts as if Enter were pressed every
-            // frame.
-            if (PlayerInput.GetButtonDown("Menu Enter") || LevelController.Instance.CurrentLevel.SpawnImmediately) {
+            // frame until the bike is spawned.
+            if (PlayerInput.GetButtonDown("Menu Enter") || (LevelController.Instance.CurrentLevel.SpawnImmediately && !spawned)) {
                 if (Game.Instance.RoundStarted) {
                     SpawnBike();
                     // This reads Bike.Name right after SpawnBike, so it relies on Bike having been
@@ -662,9 +661,7 @@ public class Player : MonoBehaviour, IPlayerRecorder {
             return;
         }
         
-        // This value is time since the last frame marked alive, so it is about zero, not the time
-        // the rider survived; TimeAlive holds that.
-        Analytics.CustomEvent("player-died", new Dictionary<string, object>() { { "time-alive", Time.time - lastAliveTime } });
+        Analytics.CustomEvent("player-died", new Dictionary<string, object>() { { "time-alive", TimeAlive } });
 
         if (PlayerDied != null) {
             PlayerDied(this);

@@ -27,9 +27,7 @@ public class PrefabStore : Singleton<PrefabStore>
 
         for ( int i = 0; RoadPrefabs != null && i < RoadPrefabs.Length; i++ )
         {
-            // Road prefabs go into prefabLookup, so GetRoadPrefab, which reads roadLookup, returns
-            // null for them.
-            prefabLookup.Add(RoadPrefabs[i].name, RoadPrefabs[i]);
+            roadLookup.Add(RoadPrefabs[i].name, RoadPrefabs[i]);
             RoadPrefabs[i].SetActive(false);
         }
     }

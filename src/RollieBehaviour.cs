@@ -65,10 +65,10 @@ public class RollieBehaviour : MonoBehaviour
         // Forward and Backward axes
         if ( ImpulseWidth != 0.0f )
         {
-            // Both horizontal ranges run from -ImpulseWidth/2 to ImpulseHeight/2; with 30 and 30
-            // that is -15 to 15.
-            ImpulseDirection.x = Random.Range(-ImpulseWidth / 2.0f, ImpulseHeight / 2.0f);
-            ImpulseDirection.z = Random.Range(-ImpulseWidth / 2.0f, ImpulseHeight / 2.0f);
+            // Both horizontal ranges run from -ImpulseWidth/2 to ImpulseWidth/2; with 30 that is
+            // -15 to 15.
+            ImpulseDirection.x = Random.Range(-ImpulseWidth / 2.0f, ImpulseWidth / 2.0f);
+            ImpulseDirection.z = Random.Range(-ImpulseWidth / 2.0f, ImpulseWidth / 2.0f);
         }
         else
         {

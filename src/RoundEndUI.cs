@@ -19,6 +19,7 @@ public class RoundEndUI : MonoBehaviour
     int startScore;
 
     Color textStartColor;
+    Color scoreStartColor;
 
     void OnEnable()
     {
@@ -29,9 +30,9 @@ public class RoundEndUI : MonoBehaviour
 
         Player.UI.IndicatorUI.GetComponent<Image>().enabled = true;
 
-        // OnDisable restores both name and score to this colour, so the score takes on the name's
-        // colour.
+        // OnDisable restores the name and the score to these colours.
         textStartColor = Player.UI.NameUI.color;
+        scoreStartColor = Player.UI.ScoreUI.color;
         Player.UI.NameUI.color = Color.white;
         Player.UI.ScoreUI.color = Color.white;
     }
@@ -41,7 +42,7 @@ public class RoundEndUI : MonoBehaviour
         Player.UI.IndicatorUI.GetComponent<Image>().enabled = false;
 
         Player.UI.NameUI.color = textStartColor;
-        Player.UI.ScoreUI.color = textStartColor;
+        Player.UI.ScoreUI.color = scoreStartColor;
     }
 
     void Update()

@@ -77,6 +77,11 @@ public class Water : Singleton<Water>
 		renderer.sharedMaterial.mainTexture = _offscreenTexture;
 	}
 	
+	void OnDestroy()
+	{
+		Destroy(_offscreenTexture);
+	}
+	
 	// Update is called once per frame
 	void Update()
 	{

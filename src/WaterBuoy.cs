@@ -14,7 +14,10 @@ public class WaterBuoy : MonoBehaviour
 	
 	void Start()
 	{
-		waterSensor = gameObject.GetComponent<WaterSensor>() ?? gameObject.AddComponent<WaterSensor>();
+		waterSensor = gameObject.GetComponent<WaterSensor>();
+		// Unity's == sees the editor's stand-in for a missing component as null; ?? would not.
+		if (waterSensor == null)
+			waterSensor = gameObject.AddComponent<WaterSensor>();
 		waterSensor.UpdateTime = 0.0F;
 		
 		startPos = transform.position;

@@ -15,7 +15,8 @@ public class WaterSensor : MonoBehaviour
 	public float Height { get { return currentHeightAboveWater; } }
 	public float WaterHeight { get { return currentWaterHeight; } }
 	
-	private float lastUpdateTime;
+	// So the first Update samples at once, whatever the time.
+	private float lastUpdateTime = float.NegativeInfinity;
 	
 	private Water[] waterCache;
 	
@@ -49,17 +50,20 @@ public class WaterSensor : MonoBehaviour
 				RebuildCache();
 			}
 			
-			// Begin sensing
+			// Begin sensing: the highest surface counts, and a crossing is told once, after the last
+			// water.
 			for (int i = 0; i < waterCache.Length; ++i)
 			{
 				float height = waterCache[i].GetHeight(transform.position);
+				if (i > 0)
+					height = Mathf.Max(height, currentWaterHeight);
 				
 				bool newUnderwater = (transform.position.y < height);
 				
 				currentWaterHeight      = height;
 				currentHeightAboveWater = transform.position.y - height;
 				
-				if (newUnderwater != underwater)
+				if (newUnderwater != underwater && i == waterCache.Length - 1)
 				{
 					if (OnWaterChange != null)
 					{

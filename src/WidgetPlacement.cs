@@ -170,7 +170,8 @@ public class WidgetPlacement : Widget
 		{
 			Rewired.Player player = Singleton<Players>.Instance.PlayerList[i].PlayerInput;
 			
-			if (player.GetButtonDown("PlaceObject"))
+			// A ghost placed or dropped earlier this frame is rebuilt on the next.
+			if (player.GetButtonDown("PlaceObject") && currentObject != null)
 			{
 				PlaceObject();
 			}
@@ -222,7 +223,8 @@ public class WidgetPlacement : Widget
 	}
 	
 	/// <summary>
-	/// Drops the ghost and shows the original again if placement was abandoned.
+	/// Drops the ghost and shows the original again if placement was abandoned; a later placement
+	/// no longer edits it.
 	/// </summary>
 	private void CancelPlacement()
 	{
@@ -230,6 +232,7 @@ public class WidgetPlacement : Widget
 		if (existingObject != null)
 		{
 			existingObject.SetActive(true);
+			existingObject = null;
 		}
 		
 		// Clear current

@@ -149,6 +149,26 @@ public class EditorTests : PlayTest, IDisposable
     }
 
     [Fact]
+    public void PlacementTakesUpTheSelectedObjectAndLeavingItPutsItBackForGood()
+    {
+        Boot("level-editor");
+        Tool("RightArrow");
+        Do("Space");
+        Tool("UpArrow");
+        Do("Space", "wait 0.05");
+        GameObject crate = Placed(0).gameObject;
+        Tool("LeftArrow", "UpArrow");
+        Assert.Contains("tool Placement Objects; ghost Crate", Look());
+        Assert.False(crate.activeSelf);
+
+        Tool("UpArrow");
+        Tool("RightArrow");
+        Do("Space");
+        Assert.True(crate != null && crate.activeSelf);
+        Assert.Equal(2, Placed().Length);
+    }
+
+    [Fact]
     public void EditorCameraGainsSpeedAlongItsAxesAndTurnsWithTheArrows()
     {
         Boot("level-editor");

@@ -153,8 +153,17 @@ public class LevelKindTests : PlayTest
         Boot("coins");
         Join(2);
 
-        Do("touch 0 Coin", "wait 19");
+        Do("touch 0 Coin", "hold P", "wait 19");
         Assert.False(Game.Instance.RoundOver);
+        // P let go in the round's last frame: the round's end takes the pause with it.
+        FieldInfo left = typeof(LevelTimed).GetField("timeLeft", BindingFlags.NonPublic | BindingFlags.Instance);
+        while ((float)left.GetValue(Level.Current) > PlayerLoop.FrameTime)
+        {
+            Host.Frames(1);
+        }
+        Do("release P");
+        Assert.True(Game.Instance.RoundOver);
+        Assert.False(Game.Instance.IsPaused);
         Do("wait 2");
         Assert.Equal("Bicycle!", Result(0));
         Assert.Equal("Not a Bicycle!", Result(1));

@@ -111,6 +111,12 @@ public class PropLevelTests : LevelPlayTest
         Assert.DoesNotContain(sky, t => t.gameObject.activeSelf);
         Do("wait 15");
         Assert.Null(Rider(0).GetComponentInChildren<DrugEffect>());
+
+        // The warning is optional: without it the event still starts.
+        Part("LSDEvent").GetComponent<MusicEventLSD>().WarningPrefab = null;
+        music.time = 20;
+        Do("wait 0.1");
+        Assert.NotNull(Rider(0).GetComponentInChildren<DrugEffect>());
     }
 
     [Fact]
@@ -188,6 +194,14 @@ public class PropLevelTests : LevelPlayTest
         frame.transform.position = new Vector3(0, -3, 0);
         Do("wait 0.3");
         Assert.True(frame.GetComponent<Rigidbody>().velocity.y > 0);
+
+        // Under a second, higher sea: its surface counts, and the crossing is told once.
+        Parts.Block("HighSea", null, new Vector3(0, 10, 0), Vector3.one).AddComponent<Water>();
+        rock.RebuildCache();
+        crossings.Clear();
+        Do("wait 0.6");
+        Assert.Equal(new[] { true }, crossings);
+        Assert.InRange(rock.WaterHeight, 9, 11);
     }
 
     static Waypoint Target(WaypointAI animal)

@@ -51,6 +51,14 @@ public class PropTests : LevelPlayTest
         Assert.Equal(start, rollie.position);
         Assert.Equal(Quaternion.identity, rollie.rotation);
         Assert.Equal(Vector3.zero, rollie.velocity + rollie.angularVelocity);
+
+        // The push goes either way across the width, whatever the height.
+        RollieBehaviour roll = rollie.GetComponent<RollieBehaviour>();
+        roll.ImpulseWidth = 2;
+        roll.ImpulseHeight = 100;
+        Do("wait 1.6");
+        Vector3 push = (Vector3)typeof(RollieBehaviour).GetField("ImpulseDirection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(roll);
+        Assert.True(Mathf.Abs(push.x) <= 1 && Mathf.Abs(push.z) <= 1);
     }
 
     [Fact]

@@ -307,7 +307,7 @@ namespace PlayerRecorder
             {
                 // FileMode.Create truncates any existing file, so the whole file is rewritten each
                 // time.
-                FileStream stream = new FileStream(statePath, FileMode.Create);
+                using FileStream stream = new FileStream(statePath, FileMode.Create);
                 XmlSerializer serializer = new XmlSerializer(typeof(List<Group>));
                 List<Group> serializer_list = new List<Group>(groups.Values);
                 serializer.Serialize(stream, serializer_list);
@@ -392,6 +392,13 @@ namespace PlayerRecorder
             {
                 Debug.Log("Couldn't open player record file at " + fullPath);
                 Debug.Log(e.Message);
+            }
+            finally
+            {
+                if (stream != null)
+                {
+                    stream.Close();
+                }
             }
         }
 
