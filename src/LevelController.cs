@@ -349,7 +349,7 @@ public class LevelEditor : Singleton<LevelEditor>
         }
 
         System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(SaveData));
-        System.IO.StreamWriter file = new System.IO.StreamWriter(name);
+        using System.IO.StreamWriter file = new System.IO.StreamWriter(name);
         serializer.Serialize(file, saveData);
         file.Close();
     }

@@ -101,7 +101,7 @@ public class MenuItemSelector : ListSelector
 			else
 			{
 				// Assumes each item has either an override or a FullscreenShader on its camera.
-				var desatShader = menuItems[i].DesaturateShaderOverride ?? menuItems[i].Camera.GetComponent<FullscreenShader>();
+				var desatShader = menuItems[i].DesaturateShaderOverride != null ? menuItems[i].DesaturateShaderOverride : menuItems[i].Camera.GetComponent<FullscreenShader>();
 
 				float strength = desatShader.Strength;
 
