@@ -266,7 +266,7 @@ public class BikeController : MonoBehaviour
         float refPeddlesPerSec = PeddleSpeed;
         // At 2 strokes per second against a reference of 2, the target is 1. Reverse ignores
         // cadence and pushes at a steady -0.5.
-        float targetSpeed = Reverse ? -.5f : Mathf.Clamp01((float)peddlesPerSecond / refPeddlesPerSec);
+        float targetSpeed = Reverse ? -.5f : Mathf.Clamp01(peddlesPerSecond / refPeddlesPerSec);
 
         peddleForce += targetSpeed * Time.deltaTime * 2.5f;
         maxPeddleForce = Mathf.Max(Mathf.Abs(maxPeddleForce), peddleForce);

@@ -158,7 +158,7 @@ public class BikeSelector : MonoBehaviour
         BikeIndex = index;
 
         //add new bike
-        currentBike = GameObject.Instantiate(Singleton<BikeShed>.Instance.Bikes[index]) as GameObject;
+        currentBike = GameObject.Instantiate(Singleton<BikeShed>.Instance.Bikes[index]);
         currentBike.transform.parent = transform;
         currentBike.transform.localPosition = Vector3.zero;
         currentBike.transform.localRotation = Quaternion.identity;

@@ -99,8 +99,6 @@ public class GhostPlayback : MonoBehaviour
     {
         GameObject ghostPrefab = Singleton<BikeShed>.Instance.Bikes[bikeIndex].GetComponent<BikeController>().GhostPrefab;
 
-        GameObject ghost = Instantiate(ghostPrefab) as GameObject;
-
-        return ghost;
+        return Instantiate(ghostPrefab);
     }
 }

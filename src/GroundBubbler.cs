@@ -29,7 +29,7 @@ public class GroundBubbler : ImpactReaction {
 
 	void SpawnCloud()
 	{
-		GameObject cloud = Instantiate (this.Cloud) as GameObject;
+		GameObject cloud = Instantiate (this.Cloud);
 		cloud.transform.position = this.transform.position;
 		cloud.transform.eulerAngles = this.gameObject.transform.eulerAngles;
 		cloud.transform.parent = Singleton<LevelController>.Instance.LevelRoot.transform;

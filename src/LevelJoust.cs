@@ -28,7 +28,7 @@ public class LevelJoust : LevelTimed
             // a respawn too.
             if(player.Bike.WeaponAttachPoint.transform.childCount == 0)
             {
-                GameObject newLance = (GameObject)Instantiate(LancePrefab);
+                GameObject newLance = Instantiate(LancePrefab);
                 newLance.transform.SetParent(player.Bike.WeaponAttachPoint.transform);
                 newLance.transform.localPosition = Vector3.zero;
                 newLance.transform.localRotation = Quaternion.identity;

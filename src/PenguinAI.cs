@@ -22,8 +22,7 @@ public class PenguinAI : WaypointAI
     public override void MoveTowards(Waypoint point)
     {
         // Only the direction is stored; force is applied later in FixedUpdate.
-        var dir = (point.transform.position - transform.position).normalized;
-        currentDir = dir;
+        currentDir = (point.transform.position - transform.position).normalized;
     }
 
     private void OnPlayerHit()

@@ -201,7 +201,7 @@ public class Player : MonoBehaviour, IPlayerRecorder {
             return;
         }
 
-        GameObject text = (GameObject) Instantiate(Players.Instance.DeathTextPrefab);
+        GameObject text = Instantiate(Players.Instance.DeathTextPrefab);
         text.transform.SetParent(LevelController.Instance.LevelRoot.transform);
         text.transform.position = CurrentTransform.position;
         text.transform.rotation = Camera.transform.rotation;
@@ -686,7 +686,7 @@ public class Player : MonoBehaviour, IPlayerRecorder {
             // Half the coins are dropped, rounding down: with 7 coins, 3 are thrown out and 3 are
             // kept. With 0 or 1 coin, none drop.
             for (int i = 0; i < Coins / 2; i++) {
-                GameObject obj = (GameObject)Instantiate(CoinPrefab);
+                GameObject obj = Instantiate(CoinPrefab);
                 obj.transform.position = CurrentTransform.position + Vector3.up;
                 obj.transform.position += UnityEngine.Random.insideUnitSphere * 0.2f;
                 obj.transform.rotation = UnityEngine.Random.rotation;

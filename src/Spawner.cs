@@ -28,7 +28,7 @@ public class Spawner : MonoBehaviour
         {
             // The timer restarts at zero, so the extra time from the spawning frame is lost.
             timer = 0;
-            GameObject go = (GameObject)Instantiate(Prefab);
+            GameObject go = Instantiate(Prefab);
             go.transform.position = transform.position;
 
             if ( RandomRotation )
