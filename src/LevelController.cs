@@ -305,7 +305,7 @@ public class LevelEditor : Singleton<LevelEditor>
         // Any file or parse error is thrown after the current objects are already cleared.
         ClearLevel();
 
-        System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(SaveData));
+        XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
         using System.IO.StreamReader file = new System.IO.StreamReader(name);
         SaveData saveData = (SaveData)serializer.Deserialize(file);
         file.Close();
@@ -348,7 +348,7 @@ public class LevelEditor : Singleton<LevelEditor>
             saveData.Objects[i] = prefabData;
         }
 
-        System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(SaveData));
+        XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
         using System.IO.StreamWriter file = new System.IO.StreamWriter(name);
         serializer.Serialize(file, saveData);
         file.Close();

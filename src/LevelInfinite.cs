@@ -312,7 +312,7 @@ public class LevelInfinite : Level
 
 
 
-    private System.Collections.Generic.List<Chunk> currentChunks = new System.Collections.Generic.List<Chunk>();
+    private List<Chunk> currentChunks = new List<Chunk>();
 
     private ChunkMap tileMap = new ChunkMap();
 

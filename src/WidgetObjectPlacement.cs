@@ -13,7 +13,7 @@ public class WidgetObjectPlacement : Widget
 		
 		WidgetPlacement widget = Singleton<LevelEditor>.Instance.CurrentWidget as WidgetPlacement;
 		// Requires the current widget to be a WidgetPlacement, otherwise this dereferences null.
-		widget.CurrentMode = global::WidgetPlacement.LevelEditMode.Objects;
+		widget.CurrentMode = WidgetPlacement.LevelEditMode.Objects;
 	}
 
 	private void OnDisable()

@@ -213,7 +213,7 @@ public class WidgetPlacement : Widget
 			existingObject = null;
 		}
 		
-		GameObject instance = global::LevelEditor.CreateObject(currentPrefabList, currentPrefabIndex, true);
+		GameObject instance = LevelEditor.CreateObject(currentPrefabList, currentPrefabIndex, true);
 		instance.transform.position   = currentObject.transform.position;
 		instance.transform.rotation   = currentObject.transform.rotation;
 		instance.transform.localScale = currentObject.transform.localScale;

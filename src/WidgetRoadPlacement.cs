@@ -13,7 +13,7 @@ public class WidgetRoadPlacement : Widget
 		
 		WidgetPlacement widget = Singleton<LevelEditor>.Instance.CurrentWidget as WidgetPlacement;
 		// Requires the current widget to be a WidgetPlacement, otherwise this dereferences null.
-		widget.CurrentMode = global::WidgetPlacement.LevelEditMode.Roads;
+		widget.CurrentMode = WidgetPlacement.LevelEditMode.Roads;
 	}
 
 	private void OnDisable()
