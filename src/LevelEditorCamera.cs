@@ -47,7 +47,7 @@ public class LevelEditorCamera : MonoBehaviour
 
             // Player 0 turns at 3/10 of the sensitivity, while the other players turn at full
             // rate.
-            float mult = (i == 0) ? (3f / 10f) : 1f;
+            float mult = (i == 0) ? 0.3f : 1f;
             rotationY += player.GetAxis("CameraYaw") * Sensitivity * Time.deltaTime * mult;
             rotationX += player.GetAxis("CameraPitch") * Sensitivity * Time.deltaTime * mult;
             // Pitch is clamped to ±90 degrees so the view never flips over the top.

@@ -9,7 +9,7 @@ using UnityEngine;
 public class LevelInfinite : Level
 {
     public int CourseLength = 30;
-    public int TileSize = 16;
+    public int TileSize = Chunk.TileSize;
     public bool IsInfinite;
 
     public GameObject RoadCapPrefab;
@@ -276,7 +276,7 @@ public class LevelInfinite : Level
         // After at least minStraightsBetweenTurns straight chunks, there is a 30% chance to turn,
         // split evenly between left and right. A turn is not taken if it would go past ±90 degrees
         // or if there is no prefab for it.
-        if (numStraights >= minStraightsBetweenTurns && random.NextDouble() < (3f / 10f))
+        if (numStraights >= minStraightsBetweenTurns && random.NextDouble() < 0.3f)
         {
             double item = random.NextDouble();
 

@@ -33,7 +33,7 @@ public class WidgetPlacement : Widget
 	
 	private GameObject existingObject;
 	[SerializeField]
-	private int TileSize = 16;
+	private int TileSize = Chunk.TileSize;
 	#endregion
 	#region Properties
 	
