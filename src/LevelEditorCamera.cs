@@ -7,10 +7,6 @@ using Rewired;
 /// </summary>
 public class LevelEditorCamera : MonoBehaviour
 {
-    public LevelEditorCamera()
-    {
-    }
-
     void Start()
     {
         rb = GetComponent<Rigidbody>();

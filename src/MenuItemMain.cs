@@ -44,10 +44,10 @@ public class MenuItemMain : MenuItemBase
 			// Pick up to 6 random levels for the remix
 			var remixWorld = LevelController.Instance.Worlds[3];
 			var levelNames = new System.Collections.Generic.List<string>(remixWorld.LevelNames);
-			int num = Mathf.Min(6, levelNames.Count);
+			int levelCount = Mathf.Min(6, levelNames.Count);
 			// Removing each pick from the copy means no level is queued twice; with fewer than 6
 			// levels all of them are queued in random order.
-			for (int i = 0; i < num; ++i)
+			for (int i = 0; i < levelCount; ++i)
 			{
 				int index = Random.Range(0, levelNames.Count);
 				Game.Instance.LevelQueue.Add(levelNames[index]);

@@ -12,13 +12,13 @@ public class ScreenShake : FullscreenShader
     public float Scale = 1.0f;
 
     float timer;
-    float et;
+    float elapsed;
 
     Vector4 offsetAndScale = new Vector4(0, 0, 1, 1);
 
     void Update()
     {
-        et += Time.deltaTime;
+        elapsed += Time.deltaTime;
         timer -= Time.deltaTime;
         if ( timer < 0 )
         {
@@ -31,7 +31,7 @@ public class ScreenShake : FullscreenShader
             offsetAndScale = new Vector4(offset.x, offset.y, Scale, Scale);
         }
 
-        if ( et > Duration )
+        if ( elapsed > Duration )
         {
             Destroy(this);
         }
