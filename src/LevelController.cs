@@ -308,7 +308,6 @@ public class LevelEditor : Singleton<LevelEditor>
         XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
         using System.IO.StreamReader file = new System.IO.StreamReader(name);
         SaveData saveData = (SaveData)serializer.Deserialize(file);
-        file.Close();
 
         for (int i = 0; i < saveData.Objects.Length; i++)
         {
@@ -351,7 +350,6 @@ public class LevelEditor : Singleton<LevelEditor>
         XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
         using System.IO.StreamWriter file = new System.IO.StreamWriter(name);
         serializer.Serialize(file, saveData);
-        file.Close();
     }
 
     public void ActivateWidget(LevelEditTool tool)

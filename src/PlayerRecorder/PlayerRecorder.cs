@@ -311,7 +311,6 @@ namespace PlayerRecorder
                 XmlSerializer serializer = new XmlSerializer(typeof(List<Group>));
                 List<Group> serializer_list = new List<Group>(groups.Values);
                 serializer.Serialize(stream, serializer_list);
-                stream.Close();
             }
             catch (System.Exception e)
             {
@@ -385,8 +384,6 @@ namespace PlayerRecorder
                         groups.Add (deserializer_list[i].Name, deserializer_list[i]);
                     }
                 }
-
-                stream.Close();
             }
             catch (System.Exception e)
             {
